@@ -1,0 +1,7 @@
+namespace MultiEventsApp
+{
+    public interface IPlatform
+    {
+        void TrackEvent(string eventName);
+    }
+}
