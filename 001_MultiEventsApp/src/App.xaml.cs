@@ -1,5 +1,4 @@
 using System;
-using MultiEventsApp.DAO;
 using System.Collections.ObjectModel;
 
 using Xamarin.Forms;

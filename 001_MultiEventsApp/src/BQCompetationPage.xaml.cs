@@ -470,7 +470,7 @@ namespace MultiEventsApp
 					answer5.UserId = Common.newUser.ID;
 					answer5.applicationId = Constants.Parse_ConferenceID;
 					answer5.CompetitionQuestionId = this.questionAns[4].objectId;
-					answer5.AnswerSeleted = pickerDD1.Items[pickerDD5.SelectedIndex];
+					answer5.AnswerSeleted = pickerDD5.Items[pickerDD5.SelectedIndex];
 				}
 
 

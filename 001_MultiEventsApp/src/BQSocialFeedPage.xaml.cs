@@ -174,6 +174,7 @@ namespace MultiEventsApp
                 {
                     socialFeed.isCurrentUserLiked = 0;
                 }
+                socialFeed.isLikeOrUnlike();
 
                 if (socialFeed.isCurrentUserLiked == 0)
                 {

@@ -22,7 +22,7 @@ namespace MultiEventsApp.Droid
 	/// Orientation and screen size changes do not recreate the activity, so OnCreate runs the setup
 	/// once per launch.
 	/// </summary>
-	[Activity(Label = "Contoso Business Conference", Icon = "@drawable/icon", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize, ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
+	[Activity(Label = "Contoso Business Conference", MainLauncher = true, Icon = "@drawable/icon", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize, ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
 	public class MainActivity : FormsApplicationActivity
 	{
 		/// <summary>

@@ -1032,7 +1032,7 @@ namespace MultiEventsApp.Droid
                     socialFeedObj["feed_id"] = socialFeed.feed_id;
                     socialFeedObj["like"] = socialFeed.isCurrentUserLiked;
                     await socialFeedObj.SaveAsync();
-                    socialFeed.feed_id = socialFeedObj.ObjectId;
+                    socialFeed.feedLike_id = socialFeedObj.ObjectId;
                     message = "Success";
                 }
                 else

@@ -100,7 +100,7 @@ namespace MultiEventsApp.Helpers
                 var request = new HttpRequestMessage(HttpMethod.Put, Constants.Parse_ServerURL + "users/" + userID);
                 request.Headers.Add("X-Parse-Application-Id", Constants.Parse_ApplicationId);
                 request.Headers.Add("X-Parse-Master-Key", Constants.Parse_MasterKey);
-                var requestContent = JsonConvert.SerializeObject(new { temp_pass = tempPassword });
+                var requestContent = JsonConvert.SerializeObject(new { temporary_password = tempPassword });
                 request.Content = new StringContent(requestContent, Encoding.UTF8, "application/json");
                 var response = await _WebClient.SendAsync(request, System.Threading.CancellationToken.None);
 
@@ -111,6 +111,37 @@ namespace MultiEventsApp.Helpers
         }
 
 
+
+        /// <summary>
+        /// Loads the registered attendees, with their portraits, into App.coreContext.searchList;
+        /// the search page filters them by the text typed there.
+        /// </summary>
+        public async static Task<BQSearchList> SearchUser(String searchText)
+        {
+            BQSearchList searchList = new BQSearchList();
+            using (HttpClient _WebClient = new HttpClient())
+            {
+                var request = new HttpRequestMessage(HttpMethod.Get, Constants.Parse_ServerURL + "users?limit=1000");
+                request.Headers.Add("X-Parse-Application-Id", Constants.Parse_ApplicationId);
+                request.Headers.Add("X-Parse-Master-Key", Constants.Parse_MasterKey);
+                var response = await _WebClient.SendAsync(request, System.Threading.CancellationToken.None);
+                var users = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync())["results"];
+
+                BQSearchList portraits = await App.ParseApiManagerObject.getUserPortrait(searchList);
+                foreach (var user in users)
+                {
+                    BQSearch search = new BQSearch();
+                    search.fullName = (user["name"] + " " + user["lastName"]).Trim();
+                    search.emailId = (String)user["email"];
+                    search.searchUserId = (String)user["objectId"];
+                    BQSearch portrait = portraits.searchList.Find(p => p.searchUserId == search.searchUserId);
+                    search.imageUrl = portrait == null ? "" : portrait.imageUrl;
+                    searchList.Add(search);
+                }
+            }
+            App.coreContext.searchList = searchList;
+            return searchList;
+        }
 
         public async static Task<object> EmailContactDetails(string to_email, string to_email_name, string from_name, string from_email, string job_title, string division, string function, string area)
         {
