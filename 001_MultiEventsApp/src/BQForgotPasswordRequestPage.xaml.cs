@@ -99,7 +99,7 @@ namespace MultiEventsApp
 		/// </summary>
 		private bool isEmailValid(Entry txtFld){
 			string inputEmail = txtFld.Text;
-			Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+			Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
 			Match match = regex.Match(inputEmail);
 			if (match.Success)
 				return true;

@@ -253,7 +253,7 @@ namespace MultiEventsApp
 		private bool isEmailValid(Entry txtFld){
 
 			string email = txtFld.Text;
-			var regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+			var regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
 			var match = regex.Match(email);
 
 			if (match.Success)

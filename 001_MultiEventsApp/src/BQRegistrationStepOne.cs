@@ -51,7 +51,7 @@ namespace MultiEventsApp
         private bool isEmailValid(Entry txtFld)
         {
             string emailAddress = txtFld.Text;
-            Match match = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$").Match(emailAddress);
+            Match match = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$").Match(emailAddress);
             if (match.Success)
             {
                 return true;
