@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using System.Linq;
+using AndroidHost;
+using MultiEventsApp.Droid;
+using Newtonsoft.Json.Linq;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MultiEventsApp.Tests
+{
+    // Drives the app as a user does, through MainActivity on the headless platform, against the
+    // servers that server/start.sh runs. The sample attendee is in server/seed.json.
+    static class TestApp
+    {
+        public const string Email = "alex.taylor@storechain.example";
+        public const string Password = "Password1";
+
+        // A new install: an empty app data folder (settings and the signed-in user live there).
+        public static void NewInstall()
+        {
+            Environment.SetEnvironmentVariable("APP_DATA_DIR", Path.Combine(Path.GetTempPath(), "multievents-tests", Guid.NewGuid().ToString("N")));
+        }
+
+        // A launch starts a new process on a phone: the app's static state of the last one is gone.
+        public static MainActivity Launch()
+        {
+            Common.newUser = null;
+            Common.menuPage = null;
+            return Launcher.Launch();
+        }
+
+        // A new install, past the landing page, signed in from the login page: the menu shows the profile.
+        public static void SignIn(string email = Email, string password = Password)
+        {
+            NewInstall();
+            Launch();
+            Launch();
+            Type("txtfldEmailAddress", email);
+            Type("txtfldPassword", password);
+            Click("btnLogin");
+            WaitFor(() => Page is BQUserProfile && View<Label>("lblFullName").Text != null);
+        }
+
+        public static Page Page => HeadlessPlatform.VisiblePage;
+
+        public static T View<T>(string name) where T : Element => Page.FindByName<T>(name);
+
+        public static void Type(string name, string text) => View<InputView>(name).Text = text;
+
+        public static void Click(string name) => Click(View<Button>(name));
+
+        public static void Click(Button button)
+        {
+            button.SendClicked();
+            Settle();
+        }
+
+        public static void Tap(string name) => Tap(View<View>(name));
+
+        public static void Tap(View view)
+        {
+            view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
+            Settle();
+        }
+
+        public static void Menu(string title)
+        {
+            var list = Common.menuPage.FindByName<ListView>("navigationDrawerList");
+            list.SelectedItem = ((BQMenu)Common.menuPage).menuList.First(item => item.Title == title);
+            Settle();
+        }
+
+        public static void Settle() => HeadlessPlatform.RunUntilIdle();
+
+        public static bool WaitFor(Func<bool> condition) => HeadlessPlatform.RunUntil(condition, TimeSpan.FromSeconds(20));
+
+        // The message of the alert showing, or null.
+        public static string Alert => (HeadlessPlatform.Dialogs.LastOrDefault() as AlertArguments)?.Message;
+
+        public static void Answer(string button)
+        {
+            HeadlessPlatform.Answer(button);
+            Settle();
+        }
+
+        // The newest message the mail stand-in received for an address, or null.
+        public static JObject LastMail(string to)
+        {
+            string folder = Environment.GetEnvironmentVariable("MAILBOX_DIR") ?? Path.Combine(Root, "server", "mailbox");
+            return Directory.GetFiles(folder, "*.json").OrderByDescending(f => f)
+                .Select(f => JObject.Parse(File.ReadAllText(f)))
+                .FirstOrDefault(mail => (string)mail["message"]["to"][0]["email"] == to);
+        }
+
+        static string Root
+        {
+            get
+            {
+                var dir = new DirectoryInfo(AppContext.BaseDirectory);
+                while (!File.Exists(Path.Combine(dir.FullName, "MultiEventsApp.sln"))) dir = dir.Parent;
+                return dir.FullName;
+            }
+        }
+    }
+}
