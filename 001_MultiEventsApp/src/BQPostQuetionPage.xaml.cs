@@ -29,8 +29,8 @@ namespace MultiEventsApp
 
             var question = new BQQnA();
             question.user_id = Common.newUser.ID;
-            question.question_Title = txtQuestionTitle.Text;
-            question.question_descp = txtQuestion.Text;
+            question.question_Title = txtQuestionTitle.Text ?? "";
+            question.question_descp = txtQuestion.Text ?? "";
             question.agenda_id = agenda_Id;
 
             string responseString = await App.ParseApiManagerObject.postQuestionAsync(question);

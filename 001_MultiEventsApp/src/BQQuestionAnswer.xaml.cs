@@ -94,6 +94,7 @@ namespace MultiEventsApp
 
                     }
                 }
+                stackQnaView.Children.Clear();
                 qnaListView.IsVisible = true;
                 // "Popular" sorts by like count, highest first. Otherwise questions are sorted
                 // oldest first.
@@ -226,8 +227,8 @@ namespace MultiEventsApp
             qnaLikeData.like = Like;
             // A missing user ID is sent as "".
             qnaLikeData.user_id = Common.newUser.ID ?? "";
-            // This is the likeId found for the current user in getQuetionLikes. It stays at
-            // whatever the question carried when the user has no like record.
+            // The current user's like record, found in getQuetionLikes or made by an earlier
+            // tap; "" when the user has none yet.
             qnaLikeData.likeId = qnaList[classIdInt].likeId;
             var result = await App.ParseApiManagerObject.UpdateQnALikeAsync(qnaLikeData);
 
@@ -235,6 +236,7 @@ namespace MultiEventsApp
             // The list is re-sorted so the new count shows up in the Popular order.
             if ((result).Equals("Success"))
             {
+                qnaList[classIdInt].likeId = qnaLikeData.likeId;
                 if (sortingType == "Popular")
                 {
                     qnaListView.ItemsSource = qnaList.OrderByDescending(x => x.likeCount).ToList();

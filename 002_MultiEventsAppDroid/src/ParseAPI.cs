@@ -822,6 +822,7 @@ namespace MultiEventsApp.Droid
                               };
 
                     await qna.SaveAsync();
+                    qnaLikeUpdate.likeId = qna.ObjectId;
                     message = "Success";
                 }
                 else
