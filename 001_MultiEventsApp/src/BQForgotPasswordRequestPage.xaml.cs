@@ -57,10 +57,10 @@ namespace MultiEventsApp
 								Common.newUser = new BQUser ();
 								myUser = Common.newUser;
 								myUser.ForgotEmailAddress = txtfldEmailAddress.Text;
-								Helpers.Settings.IsTempPassGenerated = true;
 							} else {
 								myUser.ForgotEmailAddress = txtfldEmailAddress.Text;
 							}
+							Helpers.Settings.IsTempPassGenerated = true;
 
 							activityIndicaor.IsVisible = false;
 							toggleControlState (true);
