@@ -80,8 +80,9 @@ namespace AndroidHost
         static Element Find(string key)
         {
             var shown = Lines();
-            return shown.FirstOrDefault(l => l.Element.StyleId == key)?.Element
+            return shown.FirstOrDefault(l => (l.Name ?? l.Element.StyleId) == key)?.Element
                 ?? shown.FirstOrDefault(l => l.Text == key)?.Element
+                ?? shown.FirstOrDefault(l => l.Text?.Split('\n')[0] == key)?.Element
                 ?? throw new ArgumentException("no view " + key);
         }
 
@@ -92,6 +93,7 @@ namespace AndroidHost
             {
                 if (e is VisualElement { IsEnabled: false }) throw new ArgumentException("disabled");
                 if (e is Button button) { button.SendClicked(); return; }
+                if (e is SearchBar search) { search.OnSearchButtonPressed(); return; }
                 var taps = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
                 if (taps?.Count > 0) { taps.ForEach(t => t.SendTapped((View)e)); return; }
                 if (e is Cell cell && cell.Parent is ListView list && Rows(list).FirstOrDefault(r => r.Cell == cell) is Row row) { TapRow(row); return; }
@@ -134,7 +136,7 @@ namespace AndroidHost
             _ => null,
         };
 
-        sealed class Line { public Element Element; public int Depth; public string Text, Shown; }
+        sealed class Line { public Element Element; public int Depth; public string Name, Text, Shown; }
 
         static List<Line> Lines(Element root = null)
         {
@@ -148,15 +150,19 @@ namespace AndroidHost
         {
             if (e is VisualElement { IsVisible: false }) return;
             var name = e.StyleId;
+            // Pickers and entries built in code have no x:Name: they are named by their place on screen (picker1, entry1, ...).
+            if (name == null && (e is Picker || e is InputView))
+                name = (e is Picker ? "picker" : "entry") + (lines.Count(l => l.Element.StyleId == null && (e is Picker ? l.Element is Picker : l.Element is InputView)) + 1);
             bool taps = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Any() == true;
-            void Add(string text, string shown, int d = -1) => lines.Add(new Line { Element = e, Depth = d < 0 ? depth : d, Text = text, Shown = shown });
+            string off = e is VisualElement { IsEnabled: false } ? " (disabled)" : "";
+            void Add(string text, string shown, int d = -1) => lines.Add(new Line { Element = e, Depth = d < 0 ? depth : d, Name = name, Text = text, Shown = shown });
             switch (e)
             {
                 case Label label:
                     var text = label.Text ?? label.FormattedText?.ToString();
-                    Add(text, taps ? "<" + name + "> " + text : name != null ? name + ": " + text : text);
+                    Add(text, taps ? "<" + name + "> " + text + off : name != null ? name + ": " + text : text);
                     return;
-                case Button button: Add(button.Text, "(" + name + ") " + button.Text); return;
+                case Button button: Add(button.Text, "(" + name + ") " + button.Text + off); return;
                 case InputView input:
                     var value = input.Text;
                     Add(value, "[" + name + "] " + (string.IsNullOrEmpty(value) ? "(" + input.Placeholder + ")" : (input as Entry)?.IsPassword == true ? new string('*', value.Length) : value));
@@ -186,7 +192,7 @@ namespace AndroidHost
                     }
                     return;
             }
-            if (taps) { Add(null, "<" + name + ">"); depth++; }
+            if (taps) { Add(null, "<" + name + ">" + off); depth++; }
             foreach (var child in ((IElementController)e).LogicalChildren) Walk(child, depth, lines);
         }
 

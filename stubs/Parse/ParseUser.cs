@@ -51,6 +51,7 @@ namespace Parse
                 if (!currentUserLoaded)
                 {
                     currentUserLoaded = true;
+                    currentUser = null;
                     string path = ParseClient.DataPath(CurrentUserFile);
                     if (File.Exists(path))
                     {
