@@ -107,6 +107,8 @@ namespace MultiEventsApp
                             // Reassigning the same list instance makes the view pick up the
                             // appended item.
                             qrScannerListView.ItemsSource = urllist;
+                            qrScannerListView.IsVisible = true;
+                            lblNoQRCodeList.IsVisible = false;
                             qrScannerListView.EndRefresh();
 
 
