@@ -58,7 +58,11 @@ namespace AndroidHost
                     ((Find(name) as InputView) ?? throw new ArgumentException(name + " takes no text")).Text = arg;
                     break;
                 case "tap": Tap(Find(rest)); break;
-                case "pick": ((Picker)Find(name)).SelectedIndex = int.Parse(arg); break;
+                case "pick":
+                    var picker = (Picker)Find(name);
+                    if (!picker.IsEnabled) throw new ArgumentException("disabled");
+                    picker.SelectedIndex = int.Parse(arg);
+                    break;
                 case "select": TapRow(Rows((ListView)Find(name))[int.Parse(arg)]); break;
                 case "menu":
                     var menu = Flyout() ?? throw new ArgumentException("no menu");
@@ -169,10 +173,15 @@ namespace AndroidHost
                     return;
                 case Picker picker:
                     Add(null, "{" + name + "} " + (picker.SelectedIndex < 0 ? "(" + picker.Title + ") " : "") +
-                        string.Join(" | ", picker.Items.Select((item, i) => i == picker.SelectedIndex ? "*" + item + "*" : item)));
+                        string.Join(" | ", picker.Items.Select((item, i) => i == picker.SelectedIndex ? "*" + item + "*" : item)) + off);
                     return;
                 case Image image:
                     if (taps) Add(null, "<" + name + "> image " + image.Source switch { FileImageSource f => f.File, UriImageSource u => u.Uri?.ToString(), _ => "" });
+                    return;
+                case Xamarin.Forms.Maps.Map map:
+                    string At(Xamarin.Forms.Maps.Position p) => p.Latitude.ToString(CultureInfo.InvariantCulture) + "," + p.Longitude.ToString(CultureInfo.InvariantCulture);
+                    Add(null, name + ": map" + (map.VisibleRegion == null ? "" : " at " + At(map.VisibleRegion.Center)) +
+                        string.Concat(map.Pins.Select(pin => ", pin " + pin.Label + " at " + At(pin.Position))));
                     return;
                 case ListView list:
                     Add(null, "#" + name);
