@@ -21,7 +21,7 @@ namespace MultiEventsApp.Tests
         public void InAppAlertsOfTheAttendeesGroupAreShownOnceAMinuteAndMarkedDelivered()
         {
             var user = Attendee.Register("B");
-            TestApp.SignIn(user.Email);
+            TestApp.LogIn(user.Email);
             Assert.True(TestApp.WaitFor(() => TestApp.Alert == ForAll));
             TestApp.Answer("Ok");
             HeadlessPlatform.Advance(TimeSpan.FromMinutes(1));
@@ -82,7 +82,7 @@ namespace MultiEventsApp.Tests
         [Fact]
         public void PushAwayFromTheAccommodationHomePageIsIgnored()
         {
-            Attendee.SignIn(Attendee.Register(null));
+            TestApp.SignIn(Attendee.Register(null).Email);
             GcmClient.DeliverMessage("Nobody is listening.");
             TestApp.Settle();
             Assert.IsType<BQUserProfile>(TestApp.Page);

@@ -19,7 +19,7 @@ namespace MultiEventsApp.Tests
         public void ProfileShowsTheAttendeeAndSavesAboutMeQualitiesAndPortrait()
         {
             var user = Attendee.Register("B");
-            Attendee.SignIn(user);
+            TestApp.SignIn(user.Email);
             Assert.Equal("Pat Lee", TestApp.View<Label>("lblFullName").Text);
             Assert.Equal(user.Email, TestApp.View<Label>("lblEmailAdddress").Text);
             Assert.Contains("DAY(S) TO GO", Screen.Shown("lblTopTitle"));
@@ -78,7 +78,7 @@ namespace MultiEventsApp.Tests
         public void AboutMeKeepsTo500CharactersAndCanBeEditedAgainAndQualitiesWaitForYes()
         {
             var user = Attendee.Register(null);
-            Attendee.SignIn(user);
+            TestApp.SignIn(user.Email);
             TestApp.Type("txtView", new string('a', 510));
             Assert.Equal(500, TestApp.View<Editor>("txtView").Text.Length);
             TestApp.Click("btnNext");
@@ -97,7 +97,7 @@ namespace MultiEventsApp.Tests
         public void PortraitNeedsACameraOrAPickedPictureAndCanBeRemoved()
         {
             var user = Attendee.Register(null);
-            Attendee.SignIn(user);
+            TestApp.SignIn(user.Email);
             TestApp.Tap("imgProfilePic");
             TestApp.Answer("Take Photo");
             Assert.Equal(":( No camera available.", TestApp.Alert);
@@ -134,7 +134,7 @@ namespace MultiEventsApp.Tests
         {
             var other = Attendee.Register(null);
             var user = Attendee.Register(null);
-            Attendee.SignIn(user);
+            TestApp.SignIn(user.Email);
             Search("searchProfileControl", other.Email);
             Assert.IsType<BQSearchResultPage>(TestApp.Page);
             var row = Assert.Single(Rows());
@@ -153,7 +153,7 @@ namespace MultiEventsApp.Tests
         {
             const string Sam = "sam.jordan@storechain.example";
             var user = Attendee.Register(null);
-            Attendee.SignIn(user);
+            TestApp.SignIn(user.Email);
             Search("searchProfileControl", "JORDAN");
             Assert.Contains(Rows(), r => r.emailId == Sam);
             Search("searchNameControl", "sam.jor");
@@ -214,15 +214,6 @@ namespace MultiEventsApp.Tests
                 Run(App.ParseApiManagerObject.SaveUserInformationAsync(new BQUserInformation { UserID = user.ID, EmployeeNumber = "E" + user.ID, TermsAndConditions = true }));
                 if (group != null) GiveAccommodation(user, group);
                 return user;
-            }
-
-            // Signed in from the login page on a new install; the first in-app alert poll greets every
-            // attendee with the alert for all groups, which is answered.
-            public static void SignIn(BQUser user)
-            {
-                TestApp.SignIn(user.Email);
-                Assert.True(TestApp.WaitFor(() => TestApp.Alert != null));
-                TestApp.Answer("Ok");
             }
 
             public static void GiveAccommodation(BQUser user, string group)

@@ -33,8 +33,8 @@ namespace MultiEventsApp.Tests
             return Launcher.Launch();
         }
 
-        // A new install, past the landing page, signed in from the login page: the menu shows the profile.
-        public static void SignIn(string email = Email, string password = Password)
+        // A new install, past the landing page, logged in from the login page: the menu shows the profile.
+        public static void LogIn(string email = Email, string password = Password)
         {
             NewInstall();
             Launch();
@@ -43,6 +43,17 @@ namespace MultiEventsApp.Tests
             Type("txtfldPassword", password);
             Click("btnLogin");
             WaitFor(() => Page is BQUserProfile && View<Label>("lblFullName").Text != null);
+        }
+
+        // Logged in, with the in-app alerts that greet a user who has not seen them yet closed.
+        public static void SignIn(string email = Email, string password = Password)
+        {
+            LogIn(email, password);
+            var alerts = App.ParseApiManagerObject.GetPushMessages(Constants.Parse_ConferenceID);
+            WaitFor(() => alerts.IsCompleted);
+            WaitFor(() => HeadlessPlatform.Dialogs.Count >= alerts.Result.Count);
+            while (HeadlessPlatform.Dialogs.Count > 0)
+                Answer("Ok");
         }
 
         public static Page Page => HeadlessPlatform.VisiblePage;
