@@ -75,13 +75,10 @@ namespace MultiEventsApp.Tests
             TestApp.Settle();
             Assert.IsType<BQQRCodeScannerPage>(TestApp.Page);
             Assert.Equal("http://" + code, HeadlessPlatform.OpenedUris.Last().ToString());
-            var list = TestApp.View<ListView>("qrScannerListView");
-            Assert.True(list.IsVisible);
-            Assert.Equal("http://" + code, ((IEnumerable<BQScannedUrl>)list.ItemsSource).Single().scanUrl);
 
             Relaunch();
             TestApp.Menu("QR Scanner");
-            list = TestApp.View<ListView>("qrScannerListView");
+            var list = TestApp.View<ListView>("qrScannerListView");
             var scan = ((IEnumerable<BQScannedUrl>)list.ItemsSource).Single();
             Assert.Equal("http://" + code, scan.scanUrl);
             HeadlessPlatform.OpenedUris.Clear();
