@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -44,7 +43,7 @@ namespace MultiEventsApp.Tests
             Assert.True(TestApp.WaitFor(() => TestApp.Page is BQUserProfile && TestApp.View<Label>("lblOther").Text != null));
             Assert.Equal("Robin Lee", TestApp.View<Label>("lblFullName").Text);
             Assert.Equal("Unit Manager\nNorth Division\n1002", TestApp.View<Label>("lblOther").Text);
-            Assert.True(Result(App.ParseApiManagerObject.IsEmployeeRegisteredAsync(employeeNumber)));
+            Assert.True(TestApp.Run(App.ParseApiManagerObject.IsEmployeeRegisteredAsync(employeeNumber)));
         }
 
         [Fact]
@@ -139,7 +138,7 @@ namespace MultiEventsApp.Tests
         [Fact]
         public void ForgotPasswordMailsATemporaryPasswordThatLeadsToANewOne()
         {
-            string email = NewAttendee();
+            string email = TestApp.NewAttendee().Email;
             TestApp.NewInstall();
             TestApp.Launch();
             TestApp.Click("btnLogin");
@@ -184,7 +183,7 @@ namespace MultiEventsApp.Tests
         [Fact]
         public void TemporaryPasswordAfterAnAbandonedRegistrationStillAsksForANewPassword()
         {
-            string email = NewAttendee();
+            string email = TestApp.NewAttendee().Email;
             StepOne(NewEmail(), NewEmployeeNumber());
             TestApp.Click("btnNext");
             Assert.IsType<BQRegistrationStepTwo>(TestApp.Page);
@@ -245,24 +244,6 @@ namespace MultiEventsApp.Tests
             var picker = Shown<Picker>().Single(p => p.Items.Contains(item));
             picker.SelectedIndex = picker.Items.IndexOf(item);
             TestApp.Settle();
-        }
-
-        // An attendee registered through the app on a phone of its own; the new install that follows is signed out.
-        static string NewAttendee()
-        {
-            TestApp.NewInstall();
-            TestApp.Launch();
-            string email = NewEmail();
-            var user = new BQUser { Name = "Robin", LastName = "Lee", Email = email, Password = "Password1", ApplicationID = Constants.Parse_ConferenceID };
-            Assert.Equal("Success", Result(App.ParseApiManagerObject.RegisterUserAsync(user)));
-            return email;
-        }
-
-        // The app's calls continue on its main thread, which the test runs.
-        static T Result<T>(Task<T> task)
-        {
-            TestApp.WaitFor(() => task.IsCompleted);
-            return task.Result;
         }
 
         // From the login page: the temporary password sent for an address, read from the mail.

@@ -253,13 +253,10 @@ namespace MultiEventsApp.Tests
             var cells = view.IsGroupingEnabled
                 ? Enumerable.Range(0, items.Count).SelectMany(g => items.GetGroup(g))
                 : Enumerable.Range(0, items.Count).Select(i => items[i]);
-            return Descendants(((ViewCell)cells.Single(c => c.BindingContext == item)).View).OfType<T>();
+            return TestApp.Descendants(((ViewCell)cells.Single(c => c.BindingContext == item)).View).OfType<T>();
         }
 
-        static IEnumerable<T> Views<T>() => Descendants(TestApp.Page).OfType<T>();
-
-        static IEnumerable<Element> Descendants(Element element) =>
-            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
+        static IEnumerable<T> Views<T>() => TestApp.Descendants(TestApp.Page).OfType<T>();
 
         // A session of group A on a day of its own, saved as the conference's organisers do.
         static string NewSession(string title, string day) => (string)Rest(HttpMethod.Post, "classes/Agenda", new

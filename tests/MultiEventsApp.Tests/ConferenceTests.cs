@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xamarin.Forms.Platform.Android;
@@ -39,7 +38,7 @@ namespace MultiEventsApp.Tests
                 Assert.IsType<BQSocialFeedPage>(TestApp.Page);
                 var post = Feeds().First();
                 Assert.Equal((text, "Alex Taylor"), (post.feed_description, post.userName));
-                Assert.Equal(photo, Run(new HttpClient().GetByteArrayAsync(post.feed_img)));
+                Assert.Equal(photo, TestApp.Run(new HttpClient().GetByteArrayAsync(post.feed_img)));
 
                 TestApp.Click(LikeButton(text));
                 Assert.Equal((1, "UNLIKE"), Likes(text));
@@ -65,7 +64,7 @@ namespace MultiEventsApp.Tests
         public void QrScannerListsScansSavesANewOneAndOpensIt()
         {
             string code = "www.conference.example/stand-" + Guid.NewGuid().ToString("N");
-            TestApp.SignIn(NewAttendee());
+            TestApp.SignIn(TestApp.NewAttendee().Email);
             TestApp.Menu("QR Scanner");
             Assert.Equal("No scanned QR codes yet.", TestApp.View<Label>("lblNoQRCodeList").Text);
             Assert.True(TestApp.View<Label>("lblNoQRCodeList").IsVisible);
@@ -148,7 +147,7 @@ namespace MultiEventsApp.Tests
         [Fact]
         public void CompetitionAnswersAreSavedOnceAndShowAsAnsweredOnReturn()
         {
-            TestApp.SignIn(NewAttendee());
+            TestApp.SignIn(TestApp.NewAttendee().Email);
             TestApp.Menu("Competition");
             Assert.StartsWith("Q5: When it comes to ‘CURIOSITY’", TestApp.View<Label>("lblQuestion5").Text);
             for (int i = 1; i <= 5; i++)
@@ -173,7 +172,7 @@ namespace MultiEventsApp.Tests
         [Fact]
         public void CompetitionSendsNothingUntilAllAreAnsweredAndConfirmed()
         {
-            TestApp.SignIn(NewAttendee());
+            TestApp.SignIn(TestApp.NewAttendee().Email);
             TestApp.Menu("Competition");
             for (int i = 1; i <= 4; i++)
                 TestApp.View<Picker>("pickerDD" + i).SelectedIndex = 2;
@@ -189,17 +188,6 @@ namespace MultiEventsApp.Tests
             Assert.Empty(Answers());
         }
 
-        // A new attendee, registered with the app's own call, so per-user records start empty.
-        static string NewAttendee()
-        {
-            string email = "attendee." + Guid.NewGuid().ToString("N") + "@storechain.example";
-            TestApp.NewInstall();
-            TestApp.Launch();
-            var user = new BQUser { Name = "Casey", LastName = "Quinn", Email = email, Password = TestApp.Password, ApplicationID = Constants.Parse_ConferenceID };
-            Assert.Equal("Success", Run(App.ParseApiManagerObject.RegisterUserAsync(user)));
-            return email;
-        }
-
         // The next launch of the signed-in app, once its profile page has loaded.
         static void Relaunch()
         {
@@ -207,15 +195,9 @@ namespace MultiEventsApp.Tests
             TestApp.WaitFor(() => TestApp.Page is BQUserProfile && TestApp.View<Label>("lblFullName").Text != null);
         }
 
-        static T Run<T>(Task<T> task)
-        {
-            TestApp.WaitFor(() => task.IsCompleted);
-            return task.Result;
-        }
+        static List<BQScannedUrl> Scans() => TestApp.Run(App.ParseApiManagerObject.GetPreviousScanListAsync(Common.newUser.ID));
 
-        static List<BQScannedUrl> Scans() => Run(App.ParseApiManagerObject.GetPreviousScanListAsync(Common.newUser.ID));
-
-        static List<BQUserCompetitionAns> Answers() => Run(App.ParseApiManagerObject.IsAlreadyAnsweredAsyncNew(Common.newUser.ID));
+        static List<BQUserCompetitionAns> Answers() => TestApp.Run(App.ParseApiManagerObject.IsAlreadyAnsweredAsyncNew(Common.newUser.ID));
 
         static List<BQSocialFeed> Feeds() => ((IEnumerable<BQSocialFeed>)TestApp.View<ListView>("lstView").ItemsSource).ToList();
 
@@ -224,10 +206,7 @@ namespace MultiEventsApp.Tests
         static Button LikeButton(string text)
         {
             var cell = (ViewCell)TestApp.View<ListView>("lstView").TemplatedItems.First(c => ((BQSocialFeed)c.BindingContext).feed_description == text);
-            return Descendants(cell.View).OfType<Button>().Single();
+            return TestApp.Descendants(cell.View).OfType<Button>().Single();
         }
-
-        static IEnumerable<Element> Descendants(Element element) =>
-            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
     }
 }

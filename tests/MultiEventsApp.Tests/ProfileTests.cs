@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
@@ -71,7 +70,7 @@ namespace MultiEventsApp.Tests
             Assert.False(TestApp.View<Button>("btnSave").IsEnabled);
             var url = ((UriImageSource)TestApp.View<Image>("imgProfilePic").Source).Uri;
             using (var http = new HttpClient())
-                Assert.Equal(picture, Attendee.Run(http.GetByteArrayAsync(url)));
+                Assert.Equal(picture, TestApp.Run(http.GetByteArrayAsync(url)));
         }
 
         [Fact]
@@ -194,10 +193,7 @@ namespace MultiEventsApp.Tests
             }
 
             public static T WithText<T>(string text) where T : View =>
-                Descendants(TestApp.Page).OfType<T>().Single(v => (v as Label)?.Text == text || (v as Button)?.Text == text);
-
-            static IEnumerable<Element> Descendants(Element e) =>
-                new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Descendants));
+                TestApp.Descendants(TestApp.Page).OfType<T>().Single(v => (v as Label)?.Text == text || (v as Button)?.Text == text);
         }
 
         // A freshly registered attendee, made through the app's own registration calls; the device it
@@ -206,25 +202,16 @@ namespace MultiEventsApp.Tests
         {
             public static BQUser Register(string group)
             {
-                TestApp.NewInstall();
-                TestApp.Launch();
-                var user = new BQUser { Name = "Pat", LastName = "Lee", Email = "pat." + Guid.NewGuid().ToString("N") + "@storechain.example", Password = TestApp.Password, ApplicationID = Constants.Parse_ConferenceID };
-                Assert.Equal("Success", Run(App.ParseApiManagerObject.RegisterUserAsync(user)));
-                Run(App.ParseApiManagerObject.SaveUserFunctionAsync(new BQUserFunction { UserID = user.ID, BusinessArea = "Retail - Store", JobRole = "Unit Manager", Division = "North Division", StoreNumber = "1002" }));
-                Run(App.ParseApiManagerObject.SaveUserInformationAsync(new BQUserInformation { UserID = user.ID, EmployeeNumber = "E" + user.ID, TermsAndConditions = true }));
+                var user = TestApp.NewAttendee();
+                TestApp.Run(App.ParseApiManagerObject.SaveUserFunctionAsync(new BQUserFunction { UserID = user.ID, BusinessArea = "Retail - Store", JobRole = "Unit Manager", Division = "North Division", StoreNumber = "1002" }));
+                TestApp.Run(App.ParseApiManagerObject.SaveUserInformationAsync(new BQUserInformation { UserID = user.ID, EmployeeNumber = "E" + user.ID, TermsAndConditions = true }));
                 if (group != null) GiveAccommodation(user, group);
                 return user;
             }
 
             public static void GiveAccommodation(BQUser user, string group)
             {
-                Run(App.ParseApiManagerObject.SaveUserAccomodationAsync(new BQUserAccomodation { UserID = user.ID, Name = "Park Hotel", AddressLine1 = "5 Park Lane", PostCode = "EX3 4DD", group = group }));
-            }
-
-            public static T Run<T>(Task<T> task)
-            {
-                Assert.True(TestApp.WaitFor(() => task.IsCompleted));
-                return task.Result;
+                TestApp.Run(App.ParseApiManagerObject.SaveUserAccomodationAsync(new BQUserAccomodation { UserID = user.ID, Name = "Park Hotel", AddressLine1 = "5 Park Lane", PostCode = "EX3 4DD", group = group }));
             }
         }
     }

@@ -1,12 +1,15 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using AndroidHost;
 using MultiEventsApp.Droid;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -49,12 +52,31 @@ namespace MultiEventsApp.Tests
         public static void SignIn(string email = Email, string password = Password)
         {
             LogIn(email, password);
-            var alerts = App.ParseApiManagerObject.GetPushMessages(Constants.Parse_ConferenceID);
-            WaitFor(() => alerts.IsCompleted);
-            WaitFor(() => HeadlessPlatform.Dialogs.Count >= alerts.Result.Count);
+            int greetings = Run(App.ParseApiManagerObject.GetPushMessages(Constants.Parse_ConferenceID)).Count;
+            WaitFor(() => HeadlessPlatform.Dialogs.Count >= greetings);
             while (HeadlessPlatform.Dialogs.Count > 0)
                 Answer("Ok");
         }
+
+        // An attendee registered with the app's own call, on a new install of its own (left signed in there).
+        public static BQUser NewAttendee()
+        {
+            NewInstall();
+            Launch();
+            var user = new BQUser { Name = "Pat", LastName = "Lee", Email = "pat." + Guid.NewGuid().ToString("N") + "@storechain.example", Password = Password, ApplicationID = Constants.Parse_ConferenceID };
+            Assert.Equal("Success", Run(App.ParseApiManagerObject.RegisterUserAsync(user)));
+            return user;
+        }
+
+        // The result of one of the app's calls: its continuations run on the main thread, which the test pumps.
+        public static T Run<T>(Task<T> task)
+        {
+            Assert.True(WaitFor(() => task.IsCompleted));
+            return task.Result;
+        }
+
+        public static IEnumerable<Element> Descendants(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
 
         public static Page Page => HeadlessPlatform.VisiblePage;
 
