@@ -1,5 +1,6 @@
 // Loads seed.json into Parse Server through the master key, once: it does nothing when the
-// conference (ConferenceDetails 64KxNe1vjC, written last) is already there.
+// conference (ConferenceDetails 64KxNe1vjC, written last) and the finished session (Agenda
+// agenda0007, added later to the sample data) are already there. Records already there are kept.
 const seed = require('./seed.json');
 
 const base = 'http://127.0.0.1:1337/parse';
@@ -15,8 +16,8 @@ async function call(method, path, body) {
 }
 
 async function main() {
-  const where = encodeURIComponent(JSON.stringify({ objectId: '64KxNe1vjC' }));
-  if ((await call('GET', `/classes/ConferenceDetails?where=${where}`)).json.results.length) return;
+  const there = async path => (await call('GET', path)).status === 200;
+  if (await there('/classes/ConferenceDetails/64KxNe1vjC') && await there('/classes/Agenda/agenda0007')) return;
   const { results: existing } = (await call('GET', '/schemas')).json;
   for (const [className, types] of Object.entries(seed.schemas)) {
     const current = existing.find(c => c.className === className);
@@ -29,9 +30,9 @@ async function main() {
   for (const [className, rows] of Object.entries(seed.classes)) {
     for (const row of rows) {
       const res = await call('POST', className === '_User' ? '/users' : `/classes/${className}`, row);
-      // 137: a record with this objectId is there from an earlier, interrupted load.
+      // 137: a record with this objectId is there from an earlier or interrupted load.
       if (res.status !== 201 && res.json.code !== 137) throw new Error(`${className} ${row.objectId}: ${JSON.stringify(res.json)}`);
-      count++;
+      if (res.status === 201) count++;
     }
   }
   console.log(`Loaded ${count} sample records.`);

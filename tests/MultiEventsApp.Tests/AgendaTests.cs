@@ -60,8 +60,8 @@ namespace MultiEventsApp.Tests
         [Fact]
         public void FeedbackOnAFinishedSessionIsSavedAndTheListShowsItRated()
         {
-            string title = "Past session " + Guid.NewGuid().ToString("N");
-            string agendaId = NewSession(title, "2025-03-10");
+            const string title = "Pre-conference Briefing", agendaId = "agenda0007";
+            DeleteFeedback(agendaId);
             try
             {
                 TestApp.SignIn();
@@ -91,8 +91,8 @@ namespace MultiEventsApp.Tests
 
                 Assert.True(TestApp.WaitFor(() => TestApp.Page is BQAgendaListingsPrevious && Titles("agendaListView").Contains(title) && !FeedbackButton(title).IsEnabled));
                 Assert.Single(((NavigationPage)((BQMenu)Common.menuPage).Detail).Navigation.NavigationStack);
-                var saved = Find("AgendaFeedback", "AgendaId", agendaId).Single();
-                Assert.Equal(("user000001", 4, "Clear and useful."), ((string)saved["UserId"], (int)saved["Rating"], (string)saved["FeedbackText"]));
+                var saved = Find("AgendaFeedback", "AgendaId", agendaId).Single(f => (string)f["UserId"] == "user000001");
+                Assert.Equal((4, "Clear and useful."), ((int)saved["Rating"], (string)saved["FeedbackText"]));
 
                 Open("agendaListView", title);
                 Assert.True(TestApp.WaitFor(() => TestApp.Page is BQAgendaDetails && TestApp.View<Label>("lblFooterNav").Text != null));
@@ -100,7 +100,7 @@ namespace MultiEventsApp.Tests
             }
             finally
             {
-                DeleteSession(agendaId);
+                DeleteFeedback(agendaId);
             }
         }
 
@@ -265,6 +265,13 @@ namespace MultiEventsApp.Tests
             start_time = "09:00", end_time = "10:00", room_name = "Room C", speakersid = "", is_qna_required = "true",
             date = new { __type = "Date", iso = day + "T09:00:00.000Z" }, enddate = new { __type = "Date", iso = day + "T10:00:00.000Z" },
         })["objectId"];
+
+        // The sample attendee's feedback on a session.
+        static void DeleteFeedback(string agendaId)
+        {
+            foreach (var feedback in Find("AgendaFeedback", "AgendaId", agendaId).Where(f => (string)f["UserId"] == "user000001"))
+                Rest(HttpMethod.Delete, "classes/AgendaFeedback/" + feedback["objectId"]);
+        }
 
         // The session with the feedback and questions left on it.
         static void DeleteSession(string agendaId)
