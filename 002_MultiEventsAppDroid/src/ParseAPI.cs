@@ -47,8 +47,15 @@ namespace MultiEventsApp.Droid
                 await newParseUser.SignUpAsync();
                 userObject.ID = newParseUser.ObjectId;
                 message = "Success";
-                // send welcome email
-                await RestApi.SendWelcomeEmail(userObject.Email, userObject.Name);
+                // send welcome email; the account stands even when the mail fails
+                try
+                {
+                    await RestApi.SendWelcomeEmail(userObject.Email, userObject.Name);
+                }
+                catch (Exception ex)
+                {
+                    Console.Error.WriteLine("\t\t\t\tERROR {0}", ex.Message);
+                }
             }
             catch (Exception ex)
             {
@@ -301,10 +308,9 @@ namespace MultiEventsApp.Droid
                     {
                         if (parseuser["temporary_password"].ToString() != "")
                         {
-                            if (parseuser["temporary_password"].ToString() == password)
-                                return parseuser.ObjectId;
-                            else
-                                return "";
+                            // The temporary password is the account's password on the server, which checks it.
+                            await ParseUser.LogInAsync(username, password);
+                            return parseuser.ObjectId;
                         }
                         else
                         {
@@ -383,7 +389,9 @@ namespace MultiEventsApp.Droid
                 var users = await ParseUser.Query.WhereEqualTo("username", username).FindAsync();
                 if (users.Count() > 0)
                 {
-                    await RestApi.ChangeParseUserPassword(users.Cast<ParseUser>().First().ObjectId, newPassword);
+                    await RestApi.ChangeParseUserPassword(users.Cast<ParseUser>().First().ObjectId, newPassword, ParseUser.CurrentUser?.SessionToken);
+                    // The change ends the session it was sent with; the new password starts the next one.
+                    await ParseUser.LogInAsync(username, newPassword);
                     return true;
                 }
                 else
@@ -509,7 +517,7 @@ namespace MultiEventsApp.Droid
                     userInfo.EmergencyContactNumber = obj["emergency_contact_number"].ToString();
                     userInfo.UserID = obj["user_id"].ToString();
                     userInfo.EmployeeNumber = obj["employee_number"].ToString();
-                    userInfo.IsNew = obj["isnew"] != null ? (bool)obj["isnew"] : false ;
+                    userInfo.IsNew = obj.ContainsKey("isnew") && obj["isnew"] != null ? (bool)obj["isnew"] : false ;
                     userInfo.ID = obj.ObjectId;
                     if(!obj.ContainsKey("about_me"))
                     {
@@ -524,16 +532,17 @@ namespace MultiEventsApp.Droid
                         user.userPortraitUrl = "";
                     else
                         user.userPortraitUrl = file.Url.ToString();
-                    userInfo.leadershipQuality1 = obj["leadership_quality1"].ToString();
-                    userInfo.leadershipQuality2 = obj["leadership_quality2"].ToString();
-                    userInfo.leadershipQuality3 = obj["leadership_quality3"].ToString();
-                    userInfo.IsRecentlyPromoted = obj["isrecently_promoted"] != null ? (bool)obj["isrecently_promoted"] : false;
+                    userInfo.leadershipQuality1 = obj.ContainsKey("leadership_quality1") ? obj["leadership_quality1"].ToString() : "";
+                    userInfo.leadershipQuality2 = obj.ContainsKey("leadership_quality2") ? obj["leadership_quality2"].ToString() : "";
+                    userInfo.leadershipQuality3 = obj.ContainsKey("leadership_quality3") ? obj["leadership_quality3"].ToString() : "";
+                    userInfo.IsRecentlyPromoted = obj.ContainsKey("isrecently_promoted") && obj["isrecently_promoted"] != null ? (bool)obj["isrecently_promoted"] : false;
                 }
                 user.userInformation = userInfo;
                 return user;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Console.Error.WriteLine("\t\t\t\tERROR {0}", ex.Message);
                 return user;
             }
         }

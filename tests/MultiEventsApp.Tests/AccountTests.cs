@@ -138,15 +138,20 @@ namespace MultiEventsApp.Tests
         [Fact]
         public void ForgotPasswordMailsATemporaryPasswordThatLeadsToANewOne()
         {
-            string email = TestApp.NewAttendee().Email;
+            var user = TestApp.NewAttendee();
+            string email = user.Email;
             TestApp.NewInstall();
             TestApp.Launch();
             TestApp.Click("btnLogin");
             string temporary = RequestTemporaryPassword(email);
             Assert.IsType<BQForgotPasswordPage>(TestApp.Page);
+            // The user record, as the app reads it before anyone has logged in, does not hold it.
+            var record = TestApp.Run(Parse.ParseUser.Query.WhereEqualTo("username", email).FindAsync()).Single();
+            Assert.NotEqual(temporary, record["temporary_password"]);
             TestApp.Click("btnLogIn");
             Assert.Null(LogIn(email, temporary));
             Assert.IsType<BQNewPasswordPage>(TestApp.Page);
+            Assert.Equal(user.ID, App.ParseApiManagerObject.GetCurrentUserID());
 
             Assert.Equal(Constants.ALERT_MESSAGE_FIELD_MANDATORY, NewPassword("Newpass12", ""));
             Assert.Equal(Constants.ALERT_MESSAGE_PASSWORD_VALIDATION, NewPassword("newpass12", "newpass12"));
@@ -164,6 +169,16 @@ namespace MultiEventsApp.Tests
             TestApp.Answer("OK");
             LogIn(email, "Newpass12");
             Assert.True(TestApp.WaitFor(() => TestApp.Page is BQUserProfile));
+        }
+
+        // The new password page's call changes the password of the signed-in attendee alone.
+        [Fact]
+        public void PasswordChangeReachesOnlyTheSignedInAttendee()
+        {
+            var other = TestApp.NewAttendee();
+            TestApp.NewAttendee();
+            Assert.False(TestApp.Run(App.ParseApiManagerObject.ChangePasswordAsync(other.Email, "Taken123")));
+            Assert.Equal(other.ID, TestApp.Run(App.ParseApiManagerObject.LoginAsync(other.Email, TestApp.Password)));
         }
 
         [Fact]

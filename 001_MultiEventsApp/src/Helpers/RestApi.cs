@@ -74,14 +74,18 @@ namespace MultiEventsApp.Helpers
         }
 
 
-        public async static Task<String> ChangeParseUserPassword(String userID, String newPassword)
+        /// <summary>
+        /// Sent with the signed-in user's session, so the server changes only that user's own password.
+        /// </summary>
+        public async static Task<String> ChangeParseUserPassword(String userID, String newPassword, String sessionToken)
         {
             String strResult = "";
             using (HttpClient _WebClient = new HttpClient())
             {
                 var request = new HttpRequestMessage(HttpMethod.Put, Constants.Parse_ServerURL + "users/" + userID);
                 request.Headers.Add("X-Parse-Application-Id", Constants.Parse_ApplicationId);
-                request.Headers.Add("X-Parse-Master-Key", Constants.Parse_MasterKey);
+                request.Headers.Add("X-Parse-REST-API-Key", Constants.Parse_RestKey);
+                request.Headers.Add("X-Parse-Session-Token", sessionToken);
                 var requestContent = JsonConvert.SerializeObject(new { password = newPassword });
                 request.Content = new StringContent(requestContent, Encoding.UTF8, "application/json");
                 var response = await _WebClient.SendAsync(request, System.Threading.CancellationToken.None);
@@ -100,7 +104,9 @@ namespace MultiEventsApp.Helpers
                 var request = new HttpRequestMessage(HttpMethod.Put, Constants.Parse_ServerURL + "users/" + userID);
                 request.Headers.Add("X-Parse-Application-Id", Constants.Parse_ApplicationId);
                 request.Headers.Add("X-Parse-Master-Key", Constants.Parse_MasterKey);
-                var requestContent = JsonConvert.SerializeObject(new { temporary_password = tempPassword });
+                // A temporary password becomes the account's password, so the server checks it at login;
+                // the field only marks it as temporary, and "" clears the mark.
+                var requestContent = tempPassword == "" ? JsonConvert.SerializeObject(new { temporary_password = "" }) : JsonConvert.SerializeObject(new { password = tempPassword, temporary_password = "true" });
                 request.Content = new StringContent(requestContent, Encoding.UTF8, "application/json");
                 var response = await _WebClient.SendAsync(request, System.Threading.CancellationToken.None);
 
