@@ -460,15 +460,15 @@ namespace MultiEventsApp
 			string eventEndDateFull = conferenceDetails.EndDate.Split(' ')[0];
 
 			// Formats are tried in a fixed order and the first that parses both dates wins. The
-			// invariant-culture parse runs first, so an ambiguous value such as "03/11/2016" is
-			// read by its rules before the day-first patterns below are reached. Reordering these
-			// attempts changes which day and month a date gets.
+			// dates were written in the current culture (Common.ConvertDateTimeToString), so that
+			// culture reads them first, and an ambiguous value such as "03/11/2016" keeps its day
+			// and month. Reordering these attempts changes which day and month a date gets.
 			try
 			{
 				// Start and end share one try block, so if the end date fails, the start date is
 				// parsed again under the next format, and both always come from the same pattern.
-				eventStartDate = DateTime.Parse(eventStartDateFull, CultureInfo.InvariantCulture);
-				eventEndDate = DateTime.Parse(eventEndDateFull, CultureInfo.InvariantCulture);
+				eventStartDate = DateTime.Parse(eventStartDateFull, CultureInfo.CurrentCulture);
+				eventEndDate = DateTime.Parse(eventEndDateFull, CultureInfo.CurrentCulture);
 			}
 			catch (Exception)
 			{
@@ -598,7 +598,7 @@ namespace MultiEventsApp
 			});
 			fsEventDetails.Spans.Add(new Span
 			{
-				Text = eventStartDaySuffix+" "+eventStartMonth + " " + eventStartMonthYear + " - " + eventEndDaySuffix + " " + eventEndMonth + " "+eventStartYear,
+				Text = eventStartDaySuffix+" "+eventStartMonth + " " + eventStartMonthYear + " - " + eventEndDaySuffix + " " + eventEndMonth + " "+eventEndDate.Year.ToString(),
 				ForegroundColor = Color.FromHex("#3c3c3c"),
 				FontFamily = Device.OnPlatform("ArialMT", "arial.ttf#arial", "\\Assets\\Fonts\\arial.ttf#arial"),
 				FontSize = Device.OnPlatform(13, 13, 17),
@@ -882,9 +882,10 @@ namespace MultiEventsApp
 				venueDetails.Address = "";
 			}
 			// Conference details are not normalised. updateViews splits StartDate and EndDate
-			// directly, so this result and both dates must be non-null.
+			// directly, so it runs only when the conference and its dates were loaded.
 			conferenceDetails = await App.ParseApiManagerObject.GetConferenceDetailsAsync(Constants.Parse_ConferenceID);
-			updateViews();
+			if (conferenceDetails?.StartDate != null && conferenceDetails.EndDate != null)
+				updateViews();
 
 			activityIndicaor.IsVisible = false;
 			indicatorView.IsVisible = false;
@@ -921,8 +922,7 @@ namespace MultiEventsApp
 				stackLayoutByRoadContent.IsVisible = false;
 				stackLayoutCarParkingContent.IsVisible = false;
 
-				// Every branch fades the air arrow, whichever section was tapped; the fade runs
-				// over 750 ms to full opacity.
+				// Each branch fades the tapped section's arrow over 750 ms to full opacity.
 				await arrow_by_air.FadeTo(1, 750, Easing.Linear);
 			}
 			else if (position == 2)
@@ -940,7 +940,7 @@ namespace MultiEventsApp
 				stackLayoutByRoadContent.IsVisible = false;
 				stackLayoutCarParkingContent.IsVisible = false;
 
-				await arrow_by_air.FadeTo(1, 750, Easing.Linear);
+				await arrow_by_rail.FadeTo(1, 750, Easing.Linear);
 			}
 			else if (position == 3)
 			{
@@ -956,7 +956,7 @@ namespace MultiEventsApp
 				stackLayoutByRoadContent.IsVisible = false;
 				stackLayoutCarParkingContent.IsVisible = false;
 
-				await arrow_by_air.FadeTo(1, 750, Easing.Linear);
+				await arrow_by_coach.FadeTo(1, 750, Easing.Linear);
 			}
 			else if (position == 4)
 			{
@@ -972,7 +972,7 @@ namespace MultiEventsApp
 				stackLayoutByRoadContent.IsVisible = true;
 				stackLayoutCarParkingContent.IsVisible = false;
 
-				await arrow_by_air.FadeTo(1, 750, Easing.Linear);
+				await arrow_by_road.FadeTo(1, 750, Easing.Linear);
 			}
 			else if (position == 5)
 			{
@@ -988,7 +988,7 @@ namespace MultiEventsApp
 				stackLayoutByRoadContent.IsVisible = false;
 				stackLayoutCarParkingContent.IsVisible = true;
 
-				await arrow_by_air.FadeTo(1, 750, Easing.Linear);
+				await arrow_car_parking.FadeTo(1, 750, Easing.Linear);
 			}
 
 

@@ -5,8 +5,9 @@ using Newtonsoft.Json;
 namespace MultiEventsApp
 {
     /// <summary>
-    /// Properties without JsonProperty (shortDate, date, agendaId, speakerList, speaker_names) are
-    /// read and written under their own names.
+    /// Properties without JsonProperty (shortDate, agendaId, speakerList, speaker_names) are read
+    /// and written under their own names. The JSON "date" is startDate; the DateTime date is not
+    /// serialized.
     /// </summary>
     public class BQAgenda 
     {
@@ -23,6 +24,7 @@ namespace MultiEventsApp
         public string startTime { get; set;}
         [JsonProperty(PropertyName = "end_time")]
         public string endTime { get; set;}
+        [JsonIgnore]
         public DateTime date { get; set;}
         public string agendaId { get; set;}
         [JsonProperty(PropertyName = "room_name")]

@@ -20,8 +20,8 @@ namespace MultiEventsApp
         {
 
             InitializeComponent();
-            // Not awaited: the page appears before data loads, and the list stays empty if loading
-            // throws.
+            // Not awaited: the page appears before data loads, and if loading throws the list stays
+            // empty and the error shows.
             getAgendaList(Constants.Parse_ConferenceID);
            
             TapGestureRecognizer filterAgenda = new TapGestureRecognizer();
@@ -33,7 +33,9 @@ namespace MultiEventsApp
 
         void SearchTextChanged(object sender, TextChangedEventArgs e)
         {
-            // Assumes agendaList is loaded; typing before the load finishes dereferences null.
+            // Typing before the agenda has loaded changes nothing.
+            if (agendaList == null)
+                return;
             agendaListView.BeginRefresh();
             if (string.IsNullOrWhiteSpace(e.NewTextValue))
             {
@@ -84,7 +86,7 @@ namespace MultiEventsApp
                             var specific = speakerList.Where(x => x.speakerId.ToString()==speakerIDArray[j]).ToList();
                             for(int k = 0; k<specific.Count;k++)
                             {
-                                speakers = speakers + specific[0].Name + ", ";
+                                speakers = speakers + specific[k].Name + ", ";
                                 agendaList[i].speakerList.Add(specific[k]);
                             }
                             
@@ -113,7 +115,8 @@ namespace MultiEventsApp
             }
             catch(Exception e)
             {
-
+                stackLayoutError.IsVisible = true;
+                lblError.Text = e.Message;
             }
           
         }
@@ -130,9 +133,9 @@ namespace MultiEventsApp
         private void getFiltersList()
         {
             filterRoomList = agendaList.Select(e => e.room_name).Distinct().ToList();
-            // Distinct start values keep the time, so one day can appear several times in the
+            // Start values are cut to their day before Distinct, so each day appears once in the
             // filter list.
-            filterDayList = agendaList.Select(e => e.startDate).Distinct().ToList();
+            filterDayList = agendaList.Select(e => e.startDate.Split(' ')[0]).Distinct().ToList();
             foreach (var day in filterDayList)
             {
                 filterList.Add(day.Split(' ')[0]);

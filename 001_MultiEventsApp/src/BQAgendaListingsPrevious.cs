@@ -23,7 +23,7 @@ namespace MultiEventsApp
 
 			var tapGestureRecognizer = new TapGestureRecognizer();
 			tapGestureRecognizer.Tapped += (s,e) => {
-				if(agendaList.Count > 0)
+				if(agendaList?.Count > 0)
 				actionFilterDialog();
 			};
 			stackLayoutFilter.GestureRecognizers.Add(tapGestureRecognizer);
@@ -36,6 +36,9 @@ namespace MultiEventsApp
 		/// </summary>
 		void SearchTextChanged (object sender, TextChangedEventArgs e)
 		{
+			// Typing before the agenda has loaded changes nothing.
+			if (agendaList == null)
+				return;
 			agendaListView.BeginRefresh();
 			if (string.IsNullOrWhiteSpace(e.NewTextValue))
 				agendaListView.ItemsSource = agendaList.OrderBy(p => p.date).ThenBy(p => p.startTime).GroupBy(p => changeDateFormat(p.date)).Select(p => new ObservableGroupCollection<string, BQAgenda>(p)).ToList();
@@ -47,7 +50,7 @@ namespace MultiEventsApp
 
 		 /// <summary>
 		 /// Agenda, speakers and feedback are fetched one after another. Any exception ends the
-		 /// load early, and the spinner is hidden either way.
+		 /// load early and is shown in an alert, and the spinner is hidden either way.
 		 /// </summary>
 		 async public void getAgendaList (String conferenceId)
 		{
@@ -69,7 +72,7 @@ namespace MultiEventsApp
 							if(speakerIDArray[j] != ""){
 								var speakers_list = speakerList.Where(x => x.speakerId.ToString() == speakerIDArray[j]).ToList();
 								for(int m=0 ; m<speakers_list.Count ; m++){
-									speakerNames = speakerNames + speakers_list[0].Name+", ";
+									speakerNames = speakerNames + speakers_list[m].Name+", ";
 									agendaList[i].speakerList.Add(speakers_list[m]);
 								}
 							}
@@ -98,6 +101,7 @@ namespace MultiEventsApp
 					agendaListView.ItemsSource = agendaList.OrderBy(p => p.date).ThenBy(p => p.startTime).GroupBy(p => changeDateFormat(p.date)).Select(p => new ObservableGroupCollection<string, BQAgenda>(p)).ToList();
 					getFiltersList();
 				}catch(Exception e){
+					await DisplayAlert(Constants.ALERT_MESSAGE_TITLE, e.Message, "OK");
 			}
 			activityIndicaor.IsVisible = false;
 		}

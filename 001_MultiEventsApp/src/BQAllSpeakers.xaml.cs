@@ -10,14 +10,13 @@ namespace MultiEventsApp
 {
     public partial class BQAllSpeakers : BQParentPage
     {
-        List<BQSpeaker> speakerList;
+        List<BQSpeaker> speakerList = new List<BQSpeaker>();
         List<BQAgenda> agendaList;
         public BQAllSpeakers()
         {
             InitializeComponent();
 
-            // Offline, speakerList stays null, so the sort taps and the search hit a null list;
-            // the loader hides those controls only while it runs.
+            // Offline, speakerList stays empty, so the sort taps and the search show no speakers.
             if (CrossConnectivity.Current.IsConnected)
             {
                 getAgendaList(Constants.Parse_ConferenceID);
@@ -86,10 +85,9 @@ namespace MultiEventsApp
             speakerList = await App.ParseApiManagerObject.GetSpeakerListAsync(conferenceId);
             for (int i = 0; i < speakerList.Count; i++)
 			{
-                // Contains on the raw id string is a substring test, so id "1" also matches a
-                // session listing "12". The earliest session by startDate gives the displayed
-                // startTime.
-                var tempList = agendaList.Where(agenda => agenda.speakersid.Contains(speakerList[i].speakerId)).OrderBy(x => x.startDate).ToList();
+                // The '&'-separated ids are compared whole, so id "1" does not match a session
+                // listing "12". The earliest session by startDate gives the displayed startTime.
+                var tempList = agendaList.Where(agenda => agenda.speakersid.Split('&').Contains(speakerList[i].speakerId)).OrderBy(x => x.startDate).ToList();
                 if (tempList.Count() > 0)
                 {
                     speakerList[i].speaker_time = tempList[0].startTime;

@@ -131,7 +131,7 @@ namespace MultiEventsApp
 		/// <summary>
 		/// Loads the user's earlier answers, then shows the survey. Both branches call updateUI,
 		/// and since questionAns always has five entries, the survey shows whenever the fetch does
-		/// not throw. On an exception, the pickers stay hidden.
+		/// not throw. On an exception, the pickers stay hidden and the error shows.
 		/// </summary>
 		async void getComeptionDetails(string competitionId)
 		{
@@ -151,20 +151,27 @@ namespace MultiEventsApp
 					updateUI();
 				}
 			}
-			catch (Exception e) { activityIndicaor.IsVisible = false; }
+			catch (Exception e)
+			{
+				activityIndicaor.IsVisible = false;
+				stackLayoutError.IsVisible = true;
+				lblError.Text = e.Message;
+			}
 
 			// Hides the indicator on both the success path and the catch path.
 			activityIndicaor.IsVisible = false;
 		}
 
 		/// <summary>
-		/// Returns the backend's message, or "" when the call throws. Callers treat an empty result
-		/// as "not stored" and leave that question unlocked.
+		/// Returns the backend's message, or "" when the answer was not stored, and then tells the
+		/// user. Callers treat an empty result as "not stored" and leave that question unlocked. A
+		/// null answer (already stored) is not sent.
 		/// </summary>
 		async Task<string> submitAnswer(BQSubmitAnswer answer)
 		{
 			string message = "";
-
+			if (answer == null)
+				return message;
 
 			try
 			{
@@ -172,6 +179,11 @@ namespace MultiEventsApp
 
 			}
 			catch (Exception e) { }
+			if (message != "Success")
+			{
+				message = "";
+				await DisplayAlert("Error", "Please try again.", "OK");
+			}
 			return message;
 
 		}
@@ -425,14 +437,14 @@ namespace MultiEventsApp
 			// Every picker must be past index 0 ("None"). Otherwise the user is asked to select
 			// all answers and nothing is sent.
 			if(pickerDD1.SelectedIndex >0 && pickerDD2.SelectedIndex >0 && pickerDD3.SelectedIndex >0 && pickerDD4.SelectedIndex >0 && pickerDD5.SelectedIndex >0 ){
-			// Sends only when no question is already answered. If any one was stored earlier, the
-			// click does nothing, and no prompt is shown.
-			if (questionAns[0].isAnswered == false && questionAns[1].isAnswered == false && questionAns[2].isAnswered == false && questionAns[3].isAnswered == false && questionAns[4].isAnswered == false)
+			// Sends while any question is not answered yet. When all were stored earlier, the click
+			// does nothing, and no prompt is shown.
+			if (questionAns[0].isAnswered == false || questionAns[1].isAnswered == false || questionAns[2].isAnswered == false || questionAns[3].isAnswered == false || questionAns[4].isAnswered == false)
 			{
 
 				// Index 0 is "None", so only a real choice builds an answer. The outer check
-				// already guarantees this for all five.
-				if (pickerDD1.SelectedIndex > 0)
+				// already guarantees this for all five. An answer stored earlier is not built again.
+				if (pickerDD1.SelectedIndex > 0 && !questionAns[0].isAnswered)
 				{
 					answer1 = new BQSubmitAnswer();
 					answer1.UserId = Common.newUser.ID;
@@ -440,7 +452,7 @@ namespace MultiEventsApp
 					answer1.CompetitionQuestionId = this.questionAns[0].objectId;
 					answer1.AnswerSeleted = pickerDD1.Items[pickerDD1.SelectedIndex];
 				}
-				if (pickerDD2.SelectedIndex > 0)
+				if (pickerDD2.SelectedIndex > 0 && !questionAns[1].isAnswered)
 				{
 					answer2 = new BQSubmitAnswer();
 					answer2.UserId = Common.newUser.ID;
@@ -448,7 +460,7 @@ namespace MultiEventsApp
 					answer2.CompetitionQuestionId = this.questionAns[1].objectId;
 					answer2.AnswerSeleted = pickerDD2.Items[pickerDD2.SelectedIndex];
 				}
-				if (pickerDD3.SelectedIndex > 0)
+				if (pickerDD3.SelectedIndex > 0 && !questionAns[2].isAnswered)
 				{
 					answer3 = new BQSubmitAnswer();
 					answer3.UserId = Common.newUser.ID;
@@ -456,7 +468,7 @@ namespace MultiEventsApp
 					answer3.CompetitionQuestionId = this.questionAns[2].objectId;
 					answer3.AnswerSeleted = pickerDD3.Items[pickerDD3.SelectedIndex];
 				}
-				if (pickerDD4.SelectedIndex > 0)
+				if (pickerDD4.SelectedIndex > 0 && !questionAns[3].isAnswered)
 				{
 					answer4 = new BQSubmitAnswer();
 					answer4.UserId = Common.newUser.ID;
@@ -464,7 +476,7 @@ namespace MultiEventsApp
 					answer4.CompetitionQuestionId = this.questionAns[3].objectId;
 					answer4.AnswerSeleted = pickerDD4.Items[pickerDD4.SelectedIndex];
 				}
-				if (pickerDD5.SelectedIndex > 0)
+				if (pickerDD5.SelectedIndex > 0 && !questionAns[4].isAnswered)
 				{
 					answer5 = new BQSubmitAnswer();
 					answer5.UserId = Common.newUser.ID;
@@ -487,9 +499,8 @@ namespace MultiEventsApp
 					String message5 = "";
 
 					// Answers go out one at a time, in question order. Each question is locked
-					// only when its own call returns a non-empty message, so after a partial
-					// failure some pickers stay editable. Because the outer check then sees an
-					// answered question, a later click will not resend.
+					// only when its own answer was stored, so after a partial failure some
+					// pickers stay editable, and a later click sends just those.
 					message1 = await submitAnswer(answer1);
 
 					if (message1.Length > 0)

@@ -74,9 +74,9 @@ namespace MultiEventsApp
                 {
                     await Navigation.PopAsync();
 
-                    // Any text containing "http" or "www" anywhere counts as a link. Offline, such
-                    // a result is dropped without a message.
-                    if (result.Text.Contains("http") || result.Text.Contains("www"))
+                    // Any text containing "http" or "www" anywhere that makes an absolute address
+                    // counts as a link. Offline, such a result is dropped without a message.
+                    if ((result.Text.Contains("http") || result.Text.Contains("www")) && Uri.TryCreate(result.Text.StartsWith("www") ? "http://" + result.Text : result.Text, UriKind.Absolute, out _))
                     {
                         if (Plugin.Connectivity.CrossConnectivity.Current.IsConnected)
                         {
@@ -104,9 +104,8 @@ namespace MultiEventsApp
                             urllist.Add(url);
 
                             qrScannerListView.BeginRefresh();
-                            // Reassigning the same list instance makes the view pick up the
-                            // appended item.
-                            qrScannerListView.ItemsSource = urllist;
+                            // Binding a new copy makes the view pick up the appended item.
+                            qrScannerListView.ItemsSource = urllist.ToList();
                             qrScannerListView.IsVisible = true;
                             lblNoQRCodeList.IsVisible = false;
                             qrScannerListView.EndRefresh();

@@ -19,6 +19,12 @@ namespace MultiEventsApp
         /// </summary>
         string sortingType = "All";
 
+        /// <summary>
+        /// Counts the loads; only the latest one applies its likes and keeps the 30-minute reload
+        /// going, and leaving the page ends it.
+        /// </summary>
+        int loadCount = 0;
+
         public BQQuestionAnswer(string agendaId)
         {
             InitializeComponent();
@@ -32,26 +38,30 @@ namespace MultiEventsApp
         }
 
         async void getQuestionAnswer(String agenda_Id) {
+            int load = ++loadCount;
             // This replaces the collection, so likeCount and userLike start again from the server
             // values before likes are applied.
             qnaList = await App.ParseApiManagerObject.GetQuestionAnswersAsync(agenda_Id);
-            getQuetionLikes();
+            getQuetionLikes(load);
 
             // Reload the questions once after 30 minutes
             Device.StartTimer(TimeSpan.FromMinutes(30), () =>
             {
-                getQuestionAnswer(agenda_Id);
-                // Returning false makes the timer fire once. Each call to getQuestionAnswer starts
-                // its own 30-minute timer.
+                if (load == loadCount)
+                    getQuestionAnswer(agenda_Id);
+                // Returning false makes the timer fire once; the reload starts the next timer.
                 return false;
             });
         }
 
-        private async void getQuetionLikes()
+        private async void getQuetionLikes(int load)
         {
             // Likes are fetched for the whole conference, not the agenda. Records for other
             // sessions match no question and change nothing.
             QALikeList = await App.ParseApiManagerObject.GetQuestionLikesAsync(Constants.Parse_ConferenceID);
+            // A newer load has replaced qnaList and applies its own likes.
+            if (load != loadCount)
+                return;
 
             if(qnaList.Count>0)
             {
@@ -128,9 +138,12 @@ namespace MultiEventsApp
         public void onAllClicked(object sender, EventArgs e)
         {
             sortingType = "All";
+            // Before the first load there is nothing to sort; the load uses sortingType.
+            if (qnaList == null)
+                return;
             if(qnaList.Count>0)
             {
-                qnaListView.BeginRefresh();
+                qnaListView.IsRefreshing = true;
                 // The selected tab gets a 4-unit orange underline and the other a 1-unit grey one.
                 // onPopularClicked sets the reverse.
                 stackLayoutAllBottom.HeightRequest = 4;
@@ -160,9 +173,12 @@ namespace MultiEventsApp
         public void onPopularClicked(object sender, EventArgs e)
         {
             sortingType = "Popular";
+            // Before the first load there is nothing to sort; the load uses sortingType.
+            if (qnaList == null)
+                return;
             if (qnaList.Count>0)
             {
-                qnaListView.BeginRefresh();
+                qnaListView.IsRefreshing = true;
                 stackLayoutPopularBottom.HeightRequest = 4;
                 stackLayoutAllBottom.HeightRequest = 1;
                 stackLayoutAllBottom.BackgroundColor = Color.FromHex("#3c3c3c");
@@ -207,7 +223,7 @@ namespace MultiEventsApp
                 var Like = 1;
                 // The button text sets the direction. "LIKE" sends 1 and raises the count by one;
                 // anything else sends 0 and lowers it by one. The local row changes before the
-                // server answers.
+                // server answers and changes back if it fails.
                 if (isLiked.Equals("LIKE"))
                 {
                     Like = 1;
@@ -248,6 +264,9 @@ namespace MultiEventsApp
             }
             else
             {
+                // The row goes back to what the server still holds.
+                qnaList[classIdInt].userLike = isLiked;
+                qnaList[classIdInt].likeCount = intLikeCount;
                 await DisplayAlert("Error", "Please try again.", "Ok.");
             }
         }       
@@ -271,6 +290,13 @@ namespace MultiEventsApp
             // This runs on every appearance, including the return from the post page, so a newly
             // posted question shows up.
             getQuestionAnswer(agenda_Id);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            // Ends the 30-minute reloads; the next appearance loads again and restarts them.
+            loadCount++;
         }
 
         public void onListTapped(object sender, SelectedItemChangedEventArgs e)

@@ -73,13 +73,13 @@ namespace MultiEventsApp
 
         /// <summary>
         /// The lookahead needs only 8 characters ahead, so any text of 8 or more characters with an
-        /// uppercase A-Z passes, whatever its length. "Abcdefgh" passes; "abcdefgh" and "Abcdefg"
-        /// fail.
+        /// uppercase A-Z and a digit passes, whatever its length. "Abcdefg1" passes; "Abcdefgh",
+        /// "abcdefg1" and "Abcdef1" fail.
         /// </summary>
         private bool isPasswordValid(Entry txtFld)
         {
             string emailAddress = txtFld.Text;
-            Match match = new Regex(@"^.*(?=.{8,16})(?=.*[A-Z]).*$").Match(emailAddress);
+            Match match = new Regex(@"^.*(?=.{8,16})(?=.*[A-Z])(?=.*[0-9]).*$").Match(emailAddress);
             if (match.Success)
             {
                 return true;

@@ -109,9 +109,10 @@ namespace MultiEventsApp
                 searchList.searchList.Add(s);
                 id++;
             }
-            // When nothing matches, ItemsSource is left unchanged.
+            // When nothing matches, the list is emptied, so no row of an earlier search stays.
             if (searchList.searchList.Count == 0)
             {
+                SearchListView.ItemsSource = searchList.searchList;
                 await DisplayAlert(Constants.ALERT_MESSAGE_TITLE, "No result found", "OK");
             }
             else

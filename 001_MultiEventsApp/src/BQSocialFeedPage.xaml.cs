@@ -13,6 +13,9 @@ namespace MultiEventsApp
 
         private string sortingType = "Recent";
         private bool isLoaded = false;
+        // Counts the loads; only the latest one keeps the 30-minute reload going, and leaving the
+        // page ends it.
+        private int loadCount = 0;
         public ObservableCollection<BQSocialFeed> feeds { get; set; }
 
         public BQSocialFeedPage()
@@ -36,7 +39,7 @@ namespace MultiEventsApp
             tapGestureRecognizerRecent.Tapped += (s, e) => {
                 // handle the tap
                 sortingType = "Recent";
-                lstView.BeginRefresh();
+                lstView.IsRefreshing = true;
                 stackLayoutRecentBottom.HeightRequest = 4;
                 stackLayoutPopularBottom.HeightRequest = 1;
                 stackLayoutRecentBottom.BackgroundColor = Color.FromHex("#FF6600");
@@ -52,7 +55,7 @@ namespace MultiEventsApp
             tapGestureRecognizerPopular.Tapped += (s, e) => {
                 // handle the tap
                 sortingType = "Popular";
-                lstView.BeginRefresh();
+                lstView.IsRefreshing = true;
                 stackLayoutPopularBottom.HeightRequest = 4;
                 stackLayoutRecentBottom.HeightRequest = 1;
                 stackLayoutRecentBottom.BackgroundColor = Color.FromHex("#3c3c3c");
@@ -67,10 +70,11 @@ namespace MultiEventsApp
         /// <summary>
         /// Each completed load schedules one 30-minute timer that fires once (the callback returns
         /// false) and then calls getFeeds again, which schedules the next one. OnAppearing and
-        /// pull-to-refresh also call this method, and each call adds its own timer.
+        /// pull-to-refresh also call this method; only the latest call's timer reloads.
         /// </summary>
         public async void getFeeds()
         {
+            int load = ++loadCount;
             // The spinner replaces the filter bar only before the first load. A reload started
             // from pull-to-refresh or the timer also clears isLoaded, so it shows the spinner too.
             if (!isLoaded)
@@ -99,10 +103,11 @@ namespace MultiEventsApp
             // next reload is scheduled by the getFeeds call inside it.
             Device.StartTimer(TimeSpan.FromMinutes(30), (Func<bool>)(() =>
             {
-                
-                isLoaded = false;
-                getFeeds();
-                
+                if (load == loadCount)
+                {
+                    isLoaded = false;
+                    getFeeds();
+                }
                 return false;
             }));
         }
@@ -186,7 +191,7 @@ namespace MultiEventsApp
                 }
 
                 // The local flag and count are already changed before this call. The error branch
-                // does not undo them.
+                // undoes them.
                 var responseResult = await App.ParseApiManagerObject.postAndUpdateSocialFeed(socialFeed);
 
 
@@ -213,7 +218,9 @@ namespace MultiEventsApp
                 }
                 else
                 {
-
+                    socialFeed.isCurrentUserLiked = 1 - socialFeed.isCurrentUserLiked;
+                    socialFeed.isLikeOrUnlike();
+                    socialFeed.likes_count = socialFeed.likes_count + (socialFeed.isCurrentUserLiked == 1 ? 1 : -1);
                     await this.DisplayAlert("Error", "Please try again.", "OK");
 
                 }
@@ -231,6 +238,13 @@ namespace MultiEventsApp
         {
             base.OnAppearing();
             getFeeds();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            // Ends the 30-minute reloads; the next appearance loads again and restarts them.
+            loadCount++;
         }
 
         /// <summary>

@@ -133,11 +133,12 @@ namespace MultiEventsApp
 
             using (var memoryStream = new System.IO.MemoryStream())
             {
-                // Opens a new stream from the file to copy the bytes into memory.
-                file.GetStream().CopyTo(memoryStream);
+                // Copies the file's bytes into memory, then closes the file.
+                loadStream.CopyTo(memoryStream);
                 ImageBytes = memoryStream.ToArray();
                 _socialFeed.imageByte = ImageBytes;
             }
+            loadStream.Dispose();
         }
 
         public async void savePhoto(string url, byte[] data)

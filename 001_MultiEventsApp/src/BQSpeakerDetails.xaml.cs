@@ -65,7 +65,7 @@ namespace MultiEventsApp
                             // Every match adds a ", " after the name; the trailing pair is cut
                             // below. Sessions with no matching speaker keep their existing
                             // speaker_names.
-                            temp_Name = temp_Name + tempSubList[0].Name + ", ";
+                            temp_Name = temp_Name + tempSubList[l].Name + ", ";
                             agendaList[j].speakerList.Add(tempSubList[l]);
                         }
                     }
@@ -81,10 +81,10 @@ namespace MultiEventsApp
             }
 
             this.BindingContext = speaker;
-            // Sessions are picked by a substring match of this speaker's name in the joined names,
-            // sorted by date, then grouped by the formatted day. Because the grouping follows the
-            // sort, the groups come out in date order.
-            speakerAgendaListView.ItemsSource = agendaList.Where(p => (p.speaker_names.Contains(speaker.Name))).OrderBy(p => p.date).GroupBy(p => changeDateFormat(p.date)).Select(p => new ObservableGroupCollection<string, BQAgenda>(p)).ToList();
+            // Sessions are picked by this speaker's id in their speaker list, sorted by date, then
+            // grouped by the formatted day. Because the grouping follows the sort, the groups come
+            // out in date order.
+            speakerAgendaListView.ItemsSource = agendaList.Where(p => p.speakerList.speakerList.Any(s => s.speakerId == speaker.speakerId)).OrderBy(p => p.date).GroupBy(p => changeDateFormat(p.date)).Select(p => new ObservableGroupCollection<string, BQAgenda>(p)).ToList();
 
             activityIndicaor.IsVisible = false;
         }

@@ -138,20 +138,10 @@ namespace MultiEventsApp
 
             var _dateComparision = Common.ConvertTime(DateTime.Now);
 
-            if (_dateComparision.Year >= 2017)
+            // The pledge section shows from 2 February 2017 on.
+            if (_dateComparision.Date >= new DateTime(2017, 2, 2))
             {
-                if (_dateComparision.Month >= 2 || _dateComparision.Month >= 2)
-                {
-
-                    if (_dateComparision.Day >= 2 || _dateComparision.Day >= 2)
-                    {
-
-                        pledgeStacklayout.IsVisible = true;
-
-
-                    }
-                }
-
+                pledgeStacklayout.IsVisible = true;
             }
         }
 
@@ -325,7 +315,8 @@ namespace MultiEventsApp
             // The whole image is copied into memory because the upload takes a byte array.
             using (System.IO.MemoryStream memTestStream = new System.IO.MemoryStream())
             {
-                file.GetStream().CopyTo(memTestStream);
+                using (var stream = file.GetStream())
+                    stream.CopyTo(memTestStream);
                 ImageData = memTestStream.ToArray();
             }
 

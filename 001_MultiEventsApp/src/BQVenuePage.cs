@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
@@ -8,8 +9,7 @@ namespace MultiEventsApp
     public partial class BQVenuePage : BQParentPage
     {
         /// <summary>
-        /// Null until getVenue completes; the direction handler reads it without a check, so a tap
-        /// before the load finishes or after a failed load reaches the catch blocks there.
+        /// Null until getVenue completes; the direction handler does nothing until then.
         /// </summary>
         BQVenue venue;
 
@@ -28,8 +28,8 @@ namespace MultiEventsApp
         }
 
         /// <summary>
-        /// Async void, so an exception thrown before the try block below (for example a null
-        /// RoomName) is not observed by any caller.
+        /// Async void, so an exception thrown before the try block below is not observed by any
+        /// caller; a venue without a room name shows no room lines.
         /// </summary>
         public async void getVenue()
         {
@@ -40,7 +40,7 @@ namespace MultiEventsApp
 
                 // Each comma-separated part of RoomName goes on its own line; "A,B" becomes
                 // "\nA\nB", so the result always starts with a line break.
-                string[] VenueNames = venue.RoomName.Split(delimiter);
+                string[] VenueNames = (venue.RoomName ?? "").Split(delimiter);
 
                 string strVenueName = "";
                 foreach (string strtemp in VenueNames) {
@@ -59,7 +59,7 @@ namespace MultiEventsApp
            		lblVenueDetails.FormattedText = MyVenueInfo;
                 try
                 {
-                	var pin = new Position(Convert.ToDouble(venue.Latitude), Convert.ToDouble(venue.Longitude));
+                	var pin = new Position(Convert.ToDouble(venue.Latitude, CultureInfo.InvariantCulture), Convert.ToDouble(venue.Longitude, CultureInfo.InvariantCulture));
                 
                		var pin1 = new Pin
                 	{
@@ -107,15 +107,18 @@ namespace MultiEventsApp
         /// </summary>
         public async void OnGetDirectionClicked(object sender, EventArgs e)
         {
+			// Until the venue has loaded there is no destination.
+			if (venue == null)
+				return;
 
 			if (Device.OS == TargetPlatform.iOS) {
 				try
 				{
 					var position = await Plugin.Geolocator.CrossGeolocator.Current.GetPositionAsync(timeout: 10000);
 
-					// Coordinates are concatenated with the current culture, so a decimal comma
-					// would make the pair ambiguous in the URL.
-					string fromAddress = position.Latitude + ","+ position.Longitude ;
+					// Coordinates are written with the invariant culture, so a decimal comma never
+					// makes the pair ambiguous in the URL.
+					string fromAddress = position.Latitude.ToString(CultureInfo.InvariantCulture) + ","+ position.Longitude.ToString(CultureInfo.InvariantCulture) ;
 					string toAddress = venue.Latitude + "," + venue.Longitude;
 
 					// Apple Maps takes daddr as the destination and saddr as the start.
@@ -134,7 +137,7 @@ namespace MultiEventsApp
 
 					var position = await locator.GetPositionAsync(timeout: 10000);
 
-					string fromAddress = position.Latitude + "," + position.Longitude + "";
+					string fromAddress = position.Latitude.ToString(CultureInfo.InvariantCulture) + "," + position.Longitude.ToString(CultureInfo.InvariantCulture) + "";
                     string toAddress = venue.Latitude + ","+ venue.Longitude;
 
 					Device.OpenUri(new Uri (String.Format("http://maps.google.com/?saddr={0}&daddr={1}", fromAddress, toAddress)));
@@ -159,20 +162,20 @@ namespace MultiEventsApp
 
 					var posoition = new Xamarin.Forms.Maps.Position(position.Latitude, position.Longitude);
 					// Bing Maps routes between address strings, so both ends are reverse-geocoded;
-					// all candidate addresses are joined with line breaks.
+					// the first candidate address of each is used.
 					var fromPossibleAddressess = await geoCoder.GetAddressesForPositionAsync(posoition);
 					foreach (var address in fromPossibleAddressess){
-						fromAddress += address + "\n";
+						if (fromAddress == "") fromAddress = address;
 					}
-					var toposoition = new Xamarin.Forms.Maps.Position(Convert.ToDouble(venue.Latitude), Convert.ToDouble(venue.Longitude));
+					var toposoition = new Xamarin.Forms.Maps.Position(Convert.ToDouble(venue.Latitude, CultureInfo.InvariantCulture), Convert.ToDouble(venue.Longitude, CultureInfo.InvariantCulture));
 					var toPossibleAddressess = await geoCoder.GetAddressesForPositionAsync(toposoition);
 					foreach (var address in toPossibleAddressess){
-						toAddress += address + "\n";
+						if (toAddress == "") toAddress = address;
 					}
 
-					// The rtp value is written unescaped, so it includes those line breaks and any
-					// spaces.
-					Device.OpenUri(new Uri (String.Format ("bingmaps:?rtp=adr.{0}~adr.{1}", fromAddress, toAddress)));
+					// The rtp addresses are escaped, so their spaces and line breaks stay inside
+					// the value.
+					Device.OpenUri(new Uri (String.Format ("bingmaps:?rtp=adr.{0}~adr.{1}", Uri.EscapeDataString(fromAddress), Uri.EscapeDataString(toAddress))));
 
 				}
 				catch (Exception)

@@ -21,14 +21,14 @@ namespace MultiEventsApp
         #region "Utility"
 
         /// <summary>
-        /// Only length and an uppercase letter are checked. The lookahead .{8,16} needs at least 8
-        /// characters somewhere but sets no upper bound, since the leading .* lets it match further
-        /// in. Null text is treated as empty and fails.
+        /// Length, an uppercase letter and a digit are checked. The lookahead .{8,16} needs at least
+        /// 8 characters somewhere but sets no upper bound, since the leading .* lets it match
+        /// further in. Null text is treated as empty and fails.
         /// </summary>
         static public bool isPasswordValid(Entry txtFld)
         {
             var newText = txtFld.Text ?? "";
-            var validate = new Regex("^.*(?=.{8,16})(?=.*[A-Z]).*$");
+            var validate = new Regex("^.*(?=.{8,16})(?=.*[A-Z])(?=.*[0-9]).*$");
             if (validate.Match(newText).Success)
             {
                 return true;
@@ -47,7 +47,7 @@ namespace MultiEventsApp
         }
 
         /// <summary>
-        /// Tries the invariant-culture parse first, then fixed day-first and month-first formats.
+        /// Tries a day-first (en-GB) parse first, then fixed day-first and month-first formats.
         /// Day-first wins: "03/04/2020" reads as 3 April. If every attempt fails, it returns
         /// DateTime.MinValue rather than throwing.
         /// </summary>
@@ -57,7 +57,7 @@ namespace MultiEventsApp
 
             try
             {
-                dt = DateTime.Parse(strDate, System.Globalization.CultureInfo.InvariantCulture);
+                dt = DateTime.Parse(strDate, new System.Globalization.CultureInfo("en-GB"));
             }
             catch (Exception)
             {
@@ -103,14 +103,14 @@ namespace MultiEventsApp
 
         /// <summary>
         /// Shifts a UTC time to local time using the base offset plus one hour when DST is in
-        /// effect now, not at _date. Example: with a base offset of +0 in summer, 10:00 becomes
+        /// effect at _date. Example: with a base offset of +0, 10:00 on a summer date becomes
         /// 11:00.
         /// </summary>
         public static DateTime ConvertTime(DateTime _date)
         {
             TimeZoneInfo timeZone = TimeZoneInfo.Local;
             TimeSpan currentOffset = timeZone.BaseUtcOffset;
-            DateTime newdate = _date.Add(currentOffset.Add(TimeSpan.FromHours(timeZone.IsDaylightSavingTime(DateTime.Now) ? 1 : 0)));
+            DateTime newdate = _date.Add(currentOffset.Add(TimeSpan.FromHours(timeZone.IsDaylightSavingTime(DateTime.SpecifyKind(_date, DateTimeKind.Utc)) ? 1 : 0)));
 
             return newdate;
         }
@@ -119,7 +119,7 @@ namespace MultiEventsApp
         {
             TimeZoneInfo timeZone = TimeZoneInfo.Local;
             TimeSpan currentOffset = timeZone.BaseUtcOffset;
-            DateTime newdate = _date.Add(currentOffset.Add(TimeSpan.FromHours(timeZone.IsDaylightSavingTime(DateTime.Now) ? 1 : 0)));
+            DateTime newdate = _date.Add(currentOffset.Add(TimeSpan.FromHours(timeZone.IsDaylightSavingTime(DateTime.SpecifyKind(_date, DateTimeKind.Utc)) ? 1 : 0)));
 
             return newdate.ToString();
         }
@@ -135,7 +135,7 @@ namespace MultiEventsApp
         {
             TimeZoneInfo timeZone = TimeZoneInfo.Local;
             TimeSpan currentOffset = timeZone.BaseUtcOffset;
-            DateTime newdate = lcldt.Add(currentOffset.Add(TimeSpan.FromHours(timeZone.IsDaylightSavingTime(DateTime.Now) ? 1 : 0)));
+            DateTime newdate = lcldt.Add(currentOffset.Add(TimeSpan.FromHours(timeZone.IsDaylightSavingTime(DateTime.SpecifyKind(lcldt, DateTimeKind.Utc)) ? 1 : 0)));
 
             //Note that month considered 30, no matter what the actual number of day
             TimeSpan tsTimeDifference = DateTime.Now - newdate;

@@ -57,6 +57,15 @@ namespace MultiEventsApp.Tests
             Assert.Contains(new Uri("http://conference.example/documents/keynote-slides.pdf"), HeadlessPlatform.OpenedUris);
         }
 
+        // The JSON "date" is the start text; the DateTime date is the app's own.
+        [Fact]
+        public void AgendaGoesToJsonAndBackUnderItsFieldNames()
+        {
+            string json = JsonConvert.SerializeObject(new BQAgenda { title = "Finance Update", startDate = "15/06/2027 11:00:00", date = new DateTime(2027, 6, 15) });
+            Assert.Equal("15/06/2027 11:00:00", (string)JObject.Parse(json)["date"]);
+            Assert.Equal("15/06/2027 11:00:00", JsonConvert.DeserializeObject<BQAgenda>(json).startDate);
+        }
+
         [Fact]
         public void FeedbackOnAFinishedSessionIsSavedAndTheListShowsItRated()
         {
@@ -91,7 +100,7 @@ namespace MultiEventsApp.Tests
 
                 Assert.True(TestApp.WaitFor(() => TestApp.Page is BQAgendaListingsPrevious && Titles("agendaListView").Contains(title) && !FeedbackButton(title).IsEnabled));
                 Assert.Single(((NavigationPage)((BQMenu)Common.menuPage).Detail).Navigation.NavigationStack);
-                var saved = Find("AgendaFeedback", "AgendaId", agendaId).Single(f => (string)f["UserId"] == "user000001");
+                var saved = TestApp.Find("AgendaFeedback", "AgendaId", agendaId).Single(f => (string)f["UserId"] == "user000001");
                 Assert.Equal((4, "Clear and useful."), ((int)saved["Rating"], (string)saved["FeedbackText"]));
 
                 Open("agendaListView", title);
@@ -111,12 +120,7 @@ namespace MultiEventsApp.Tests
             try
             {
                 TestApp.SignIn();
-                TestApp.Menu("Agenda");
-                Assert.True(TestApp.WaitFor(() => Titles("agendaListView").Any()));
-                Open("agendaListView", "Welcome and Opening Keynote");
-                Assert.True(TestApp.WaitFor(() => TestApp.Page is BQAgendaDetails && TestApp.View<Label>("lblFooterNav").Text != null));
-                Assert.Equal("VIEW Q & A", TestApp.View<Label>("lblFooterNav").Text);
-                TestApp.Tap("lblFooterStack");
+                OpenQuestions("Welcome and Opening Keynote");
                 Assert.True(TestApp.WaitFor(() => Questions().Any()));
                 Assert.DoesNotContain("Parking", Questions().Select(q => q.question_Title));
                 Assert.Equal(new[] { "Store investment", "Training" }, Questions().Select(q => q.question_Title).Take(2));
@@ -148,12 +152,46 @@ namespace MultiEventsApp.Tests
             }
             finally
             {
-                foreach (var question in Find("QnADetails", "question_Title", title))
+                foreach (var question in TestApp.Find("QnADetails", "question_Title", title))
                 {
-                    foreach (var like in Find("QnALikes", "qNa_id", (string)question["objectId"]))
-                        Rest(HttpMethod.Delete, "classes/QnALikes/" + like["objectId"]);
-                    Rest(HttpMethod.Delete, "classes/QnADetails/" + question["objectId"]);
+                    foreach (var like in TestApp.Find("QnALikes", "qNa_id", (string)question["objectId"]))
+                        TestApp.Rest(HttpMethod.Delete, "classes/QnALikes/" + like["objectId"]);
+                    TestApp.Rest(HttpMethod.Delete, "classes/QnADetails/" + question["objectId"]);
                 }
+            }
+        }
+
+        // The half-hourly reload stops while the post page covers the questions and starts again on return.
+        [Fact]
+        public void QuestionsReloadEveryHalfHourOnlyWhileShown()
+        {
+            var asked = new List<string>();
+            string Ask(string title)
+            {
+                asked.Add((string)TestApp.Rest(HttpMethod.Post, "classes/QnADetails", new { agenda_id = "agenda0001", application_id = Constants.Parse_ConferenceID, user_id = "user000002", status = "Approved", question_Title = title, question_descp = "Asked while the page was open." })["objectId"]);
+                return title;
+            }
+            try
+            {
+                TestApp.SignIn();
+                OpenQuestions("Welcome and Opening Keynote");
+                Assert.True(TestApp.WaitFor(() => Questions().Any()));
+                var page = (BQQuestionAnswer)TestApp.Page;
+                TestApp.Click(Views<Button>().Single(b => b.Text == "POST A QUESTION"));
+                string hidden = Ask("Hidden " + Guid.NewGuid().ToString("N"));
+                HeadlessPlatform.Advance(TimeSpan.FromMinutes(30));
+                Assert.DoesNotContain(page.qnaList, q => q.question_Title == hidden);
+
+                HeadlessPlatform.Back();
+                TestApp.Settle();
+                string shown = Ask("Shown " + Guid.NewGuid().ToString("N"));
+                HeadlessPlatform.Advance(TimeSpan.FromMinutes(30));
+                Assert.Contains(page.qnaList, q => q.question_Title == shown);
+            }
+            finally
+            {
+                foreach (var question in asked)
+                    TestApp.Rest(HttpMethod.Delete, "classes/QnADetails/" + question);
             }
         }
 
@@ -165,11 +203,7 @@ namespace MultiEventsApp.Tests
             try
             {
                 TestApp.SignIn();
-                TestApp.Menu("Agenda");
-                Assert.True(TestApp.WaitFor(() => Titles("agendaListView").Contains(title)));
-                Open("agendaListView", title);
-                Assert.True(TestApp.WaitFor(() => TestApp.Page is BQAgendaDetails && TestApp.View<Label>("lblFooterNav").Text != null));
-                TestApp.Tap("lblFooterStack");
+                OpenQuestions(title);
                 Assert.True(TestApp.WaitFor(() => Views<Label>().Any(l => l.Text == "No questions available.")));
 
                 TestApp.Click(Views<Button>().Single(b => b.Text == "POST A QUESTION"));
@@ -229,6 +263,17 @@ namespace MultiEventsApp.Tests
         static BQAgenda Session(string title) => Groups("agendaListView").SelectMany(d => d).Single(s => s.title == title);
 
         // Selecting a row as a tap on it does.
+        // From the menu: the agenda, the session's details, then its questions.
+        static void OpenQuestions(string title)
+        {
+            TestApp.Menu("Agenda");
+            Assert.True(TestApp.WaitFor(() => Titles("agendaListView").Contains(title)));
+            Open("agendaListView", title);
+            Assert.True(TestApp.WaitFor(() => TestApp.Page is BQAgendaDetails && TestApp.View<Label>("lblFooterNav").Text != null));
+            Assert.Equal("VIEW Q & A", TestApp.View<Label>("lblFooterNav").Text);
+            TestApp.Tap("lblFooterStack");
+        }
+
         static void Open(string list, string title)
         {
             TestApp.View<ListView>(list).SelectedItem = Groups(list).SelectMany(d => d).Single(s => s.title == title);
@@ -259,7 +304,7 @@ namespace MultiEventsApp.Tests
         static IEnumerable<T> Views<T>() => TestApp.Descendants(TestApp.Page).OfType<T>();
 
         // A session of group A on a day of its own, saved as the conference's organisers do.
-        static string NewSession(string title, string day) => (string)Rest(HttpMethod.Post, "classes/Agenda", new
+        static string NewSession(string title, string day) => (string)TestApp.Rest(HttpMethod.Post, "classes/Agenda", new
         {
             application_id = Constants.Parse_ConferenceID, group = "A", title, agenda_desc = "A session made for one test.", agenda_image = "",
             start_time = "09:00", end_time = "10:00", room_name = "Room C", speakersid = "", is_qna_required = "true",
@@ -269,35 +314,17 @@ namespace MultiEventsApp.Tests
         // The sample attendee's feedback on a session.
         static void DeleteFeedback(string agendaId)
         {
-            foreach (var feedback in Find("AgendaFeedback", "AgendaId", agendaId).Where(f => (string)f["UserId"] == "user000001"))
-                Rest(HttpMethod.Delete, "classes/AgendaFeedback/" + feedback["objectId"]);
+            foreach (var feedback in TestApp.Find("AgendaFeedback", "AgendaId", agendaId).Where(f => (string)f["UserId"] == "user000001"))
+                TestApp.Rest(HttpMethod.Delete, "classes/AgendaFeedback/" + feedback["objectId"]);
         }
 
         // The session with the feedback and questions left on it.
         static void DeleteSession(string agendaId)
         {
             foreach (var (type, field) in new[] { ("AgendaFeedback", "AgendaId"), ("QnADetails", "agenda_id") })
-                foreach (var record in Find(type, field, agendaId))
-                    Rest(HttpMethod.Delete, "classes/" + type + "/" + record["objectId"]);
-            Rest(HttpMethod.Delete, "classes/Agenda/" + agendaId);
-        }
-
-        static IEnumerable<JToken> Find(string type, string field, string value) =>
-            Rest(HttpMethod.Get, "classes/" + type + "?where=" + Uri.EscapeDataString(new JObject { [field] = value }.ToString()))["results"];
-
-        // Parse's REST API with the master key, for the records a test makes and removes.
-        static JToken Rest(HttpMethod method, string path, object body = null)
-        {
-            AndroidHost.Launcher.ApplySettings();
-            using var http = new HttpClient();
-            var request = new HttpRequestMessage(method, Constants.Parse_ServerURL + path);
-            request.Headers.Add("X-Parse-Application-Id", Constants.Parse_ApplicationId);
-            request.Headers.Add("X-Parse-Master-Key", Constants.Parse_MasterKey);
-            if (body != null)
-                request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
-            var response = http.Send(request);
-            response.EnsureSuccessStatusCode();
-            return JToken.Parse(response.Content.ReadAsStringAsync().Result);
+                foreach (var record in TestApp.Find(type, field, agendaId))
+                    TestApp.Rest(HttpMethod.Delete, "classes/" + type + "/" + record["objectId"]);
+            TestApp.Rest(HttpMethod.Delete, "classes/Agenda/" + agendaId);
         }
     }
 }

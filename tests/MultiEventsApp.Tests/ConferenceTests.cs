@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xamarin.Forms.Platform.Android;
@@ -60,6 +62,39 @@ namespace MultiEventsApp.Tests
             }
         }
 
+        // The half-hourly reload stops while another page covers the feed and starts again on return.
+        [Fact]
+        public void SocialFeedReloadsEveryHalfHourOnlyWhileShown()
+        {
+            var posts = new List<string>();
+            string Post()
+            {
+                posts.Add((string)TestApp.Rest(HttpMethod.Post, "classes/SocialFeed", new { application_id = Constants.Parse_ConferenceID, user_id = "user000002", feed_description = "Half-hour post", feed_img = "" })["objectId"]);
+                return posts.Last();
+            }
+            try
+            {
+                TestApp.SignIn();
+                TestApp.Menu("Social Feed");
+                var page = (BQSocialFeedPage)TestApp.Page;
+                TestApp.Click("btn");
+                string hidden = Post();
+                HeadlessPlatform.Advance(TimeSpan.FromMinutes(30));
+                Assert.DoesNotContain(page.feeds, f => f.feed_id == hidden);
+
+                HeadlessPlatform.Back();
+                TestApp.Settle();
+                string shown = Post();
+                HeadlessPlatform.Advance(TimeSpan.FromMinutes(30));
+                Assert.Contains(page.feeds, f => f.feed_id == shown);
+            }
+            finally
+            {
+                foreach (var post in posts)
+                    TestApp.Rest(HttpMethod.Delete, "classes/SocialFeed/" + post);
+            }
+        }
+
         [Fact]
         public void QrScannerListsScansSavesANewOneAndOpensIt()
         {
@@ -98,6 +133,12 @@ namespace MultiEventsApp.Tests
             TestApp.Settle();
 
             Assert.Equal("Stand 12", TestApp.Alert);
+            TestApp.Answer("OK");
+
+            TestApp.Click("btnScan");
+            ((ZXingScannerPage)TestApp.Page).RaiseScanResult("Slides at http stand 12");
+            TestApp.Settle();
+            Assert.Equal("Slides at http stand 12", TestApp.Alert);
             Assert.Empty(HeadlessPlatform.OpenedUris);
             Assert.Equal(scans, Scans().Count);
         }
@@ -105,6 +146,7 @@ namespace MultiEventsApp.Tests
         [Fact]
         public void VenueShowsDetailsPinAndDirectionsFromTheDevicePosition()
         {
+            var culture = CultureInfo.CurrentCulture;
             TestApp.SignIn();
             TestApp.Menu("Venue");
             string details = TestApp.View<Label>("lblVenueDetails").FormattedText.ToString();
@@ -126,10 +168,38 @@ namespace MultiEventsApp.Tests
             {
                 TestApp.Click("btnDirection");
                 Assert.Equal("http://maps.google.com/?saddr=51.5007,-0.1246&daddr=51.5033,-0.1196", HeadlessPlatform.OpenedUris.Last().ToString());
+
+                // A device that writes a decimal comma gets the same pin and route.
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                TestApp.Menu("About");
+                TestApp.Menu("Venue");
+                var position = TestApp.View<Map>("Map").Pins.Single().Position;
+                Assert.Equal((51.5033, -0.1196), (position.Latitude, position.Longitude));
+                TestApp.Click("btnDirection");
+                Assert.Equal("http://maps.google.com/?saddr=51.5007,-0.1246&daddr=51.5033,-0.1196", HeadlessPlatform.OpenedUris.Last().ToString());
             }
             finally
             {
+                CultureInfo.CurrentCulture = culture;
                 Environment.SetEnvironmentVariable("DEVICE_LOCATION", null);
+            }
+        }
+
+        [Fact]
+        public void VenueWithoutARoomNameShowsItsDetails()
+        {
+            var venue = TestApp.Find("Venue", "application_id", Constants.Parse_ConferenceID).Single();
+            TestApp.Rest(HttpMethod.Put, "classes/Venue/" + venue["objectId"], new { roomname = new { __op = "Delete" } });
+            try
+            {
+                TestApp.SignIn();
+                TestApp.Menu("Venue");
+                Assert.True(TestApp.WaitFor(() => TestApp.View<Label>("lblVenueDetails").FormattedText != null));
+                Assert.Contains("Contoso Conference Centre", TestApp.View<Label>("lblVenueDetails").FormattedText.ToString());
+            }
+            finally
+            {
+                TestApp.Rest(HttpMethod.Put, "classes/Venue/" + venue["objectId"], new { roomname = (string)venue["roomname"] });
             }
         }
 
@@ -167,6 +237,42 @@ namespace MultiEventsApp.Tests
                 Assert.Equal((i.ToString(), false), (picker.Items[picker.SelectedIndex], picker.IsEnabled));
             }
             Assert.Equal(new[] { "1", "2", "3", "4", "5" }, Answers().OrderBy(a => a.answerSelected).Select(a => a.answerSelected));
+        }
+
+        // An answer the server does not store is reported, stays open and goes with the next submit.
+        [Fact]
+        public void CompetitionAnswersNotStoredStayOpenAndAreSentAgain()
+        {
+            const string schema = "schemas/CompetitionQuestionsAnswer";
+            var permissions = (JObject)TestApp.Rest(HttpMethod.Get, schema)["classLevelPermissions"];
+            TestApp.SignIn(TestApp.NewAttendee().Email);
+            TestApp.Menu("Competition");
+            for (int i = 1; i <= 5; i++)
+                TestApp.View<Picker>("pickerDD" + i).SelectedIndex = i;
+            var closed = (JObject)permissions.DeepClone();
+            closed["create"] = new JObject();
+            TestApp.Rest(HttpMethod.Put, schema, new { classLevelPermissions = closed });
+            try
+            {
+                TestApp.Click("btnAns5");
+                TestApp.Answer("Yes");
+                for (int i = 1; i <= 5; i++)
+                {
+                    Assert.Equal("Please try again.", TestApp.Alert);
+                    TestApp.Answer("OK");
+                }
+            }
+            finally
+            {
+                TestApp.Rest(HttpMethod.Put, schema, new { classLevelPermissions = permissions });
+            }
+            Assert.True(TestApp.View<Picker>("pickerDD1").IsEnabled);
+            Assert.Empty(Answers());
+
+            TestApp.Click("btnAns5");
+            TestApp.Answer("Yes");
+            Assert.Equal(5, Answers().Count);
+            Assert.False(TestApp.View<Picker>("pickerDD5").IsEnabled);
         }
 
         [Fact]

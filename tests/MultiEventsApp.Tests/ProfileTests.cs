@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -128,6 +129,74 @@ namespace MultiEventsApp.Tests
             Assert.IsType<FileImageSource>(TestApp.View<Image>("imgProfilePic").Source);
         }
 
+        // A stored profile without leadership qualities still shows what it holds.
+        [Fact]
+        public void ProfileWithoutLeadershipQualitiesShowsItsAboutMe()
+        {
+            var user = TestApp.NewAttendee();
+            TestApp.Rest(HttpMethod.Post, "classes/user_informations", new
+            {
+                user_id = user.ID, dietry_requirements = "None", emergency_contact_name = "Sam Lee", emergency_contact_number = "07700 900123",
+                employee_number = "E" + user.ID, about_me = "I run the Leeds store.", isnew = false, isrecently_promoted = false,
+            });
+            TestApp.SignIn(user.Email);
+            Assert.Equal("I run the Leeds store.", TestApp.View<Editor>("txtView").Text);
+            Assert.True(TestApp.View<Button>("btnSave").IsEnabled);
+        }
+
+        // The accommodation home page, as the new password page opens it.
+        [Fact]
+        public void HomePageReadsTheConferenceDatesInTheDevicesCultureAndOpensWithoutThem()
+        {
+            const string conference = "classes/ConferenceDetails/" + "64KxNe1vjC";
+            var culture = CultureInfo.CurrentCulture;
+            TestApp.SignIn(Attendee.Register(null).Email);
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+                TestApp.Rest(HttpMethod.Put, conference, new { startdate = Date("2027-06-01T08:00:00.000Z"), enddate = Date("2027-06-02T17:00:00.000Z") });
+                Home();
+                Assert.EndsWith("\n2nd June 2027 - 3rd June 2027", Screen.Shown("lblTitle"));
+
+                TestApp.Rest(HttpMethod.Put, conference, new { eventname = new { __op = "Delete" } });
+                Home();
+                Assert.True(TestApp.View<StackLayout>("parentView").IsVisible);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                TestApp.Rest(HttpMethod.Put, conference, new { eventname = "Contoso Business Conference", startdate = Date("2027-06-14T08:00:00.000Z"), enddate = Date("2027-06-15T17:00:00.000Z") });
+            }
+        }
+
+        // Day-first text, and summer time taken from the date converted, not from today.
+        [Fact]
+        public void DatesAreReadDayFirstAndShiftedByTheSummerTimeOfTheirDay()
+        {
+            Assert.Equal(new DateTime(2020, 4, 3), Common.getDateFromString("03/04/2020"));
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Europe/London");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                Assert.Equal(new DateTime(2027, 6, 14, 10, 0, 0), Common.ConvertTime(new DateTime(2027, 6, 14, 9, 0, 0, DateTimeKind.Utc)));
+                Assert.Equal(new DateTime(2027, 1, 14, 9, 0, 0), Common.ConvertTime(new DateTime(2027, 1, 14, 9, 0, 0, DateTimeKind.Utc)));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        static object Date(string iso) => new { __type = "Date", iso };
+
+        static void Home()
+        {
+            Application.Current.MainPage = new NavigationPage(new BQAccommodationHomePageCR());
+            Assert.True(TestApp.WaitFor(() => TestApp.Page is BQAccommodationHomePageCR && !TestApp.View<StackLayout>("indicatorView").IsVisible));
+        }
+
         [Fact]
         public void SearchFromTheProfileFindsAnAttendeeAndSharesContactDetailsByMail()
         {
@@ -163,6 +232,7 @@ namespace MultiEventsApp.Tests
 
             Search("searchNameControl", user.Email);
             Assert.Equal("No result found", TestApp.Alert);
+            Assert.Empty(Rows());
             TestApp.Answer("OK");
             Search("searchNameControl", "am Jorda");
             Assert.Equal("No result found", TestApp.Alert);

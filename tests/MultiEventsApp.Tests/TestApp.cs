@@ -2,9 +2,12 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
 using System.Threading.Tasks;
 using AndroidHost;
 using MultiEventsApp.Droid;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -127,6 +130,24 @@ namespace MultiEventsApp.Tests
             return Directory.GetFiles(folder, "*.json").OrderByDescending(f => f)
                 .Select(f => JObject.Parse(File.ReadAllText(f)))
                 .FirstOrDefault(mail => (string)mail["message"]["to"][0]["email"] == to);
+        }
+
+        public static IEnumerable<JToken> Find(string type, string field, string value) =>
+            Rest(HttpMethod.Get, "classes/" + type + "?where=" + Uri.EscapeDataString(new JObject { [field] = value }.ToString()))["results"];
+
+        // Parse's REST API with the master key, for the records a test makes and removes.
+        public static JToken Rest(HttpMethod method, string path, object body = null)
+        {
+            AndroidHost.Launcher.ApplySettings();
+            using var http = new HttpClient();
+            var request = new HttpRequestMessage(method, Constants.Parse_ServerURL + path);
+            request.Headers.Add("X-Parse-Application-Id", Constants.Parse_ApplicationId);
+            request.Headers.Add("X-Parse-Master-Key", Constants.Parse_MasterKey);
+            if (body != null)
+                request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+            var response = http.Send(request);
+            response.EnsureSuccessStatusCode();
+            return JToken.Parse(response.Content.ReadAsStringAsync().Result);
         }
 
         static string Root
