@@ -148,7 +148,7 @@ namespace MultiEventsApp.Tests
         [Fact]
         public void HomePageReadsTheConferenceDatesInTheDevicesCultureAndOpensWithoutThem()
         {
-            const string conference = "classes/ConferenceDetails/" + "64KxNe1vjC";
+            string conference = "classes/ConferenceDetails/" + Constants.Parse_ConferenceID;
             var culture = CultureInfo.CurrentCulture;
             TestApp.SignIn(Attendee.Register(null).Email);
             try
