@@ -177,16 +177,8 @@ namespace MultiEventsApp.Tests
                 OpenQuestions("Welcome and Opening Keynote");
                 Assert.True(TestApp.WaitFor(() => Questions().Any()));
                 var page = (BQQuestionAnswer)TestApp.Page;
-                TestApp.Click(Views<Button>().Single(b => b.Text == "POST A QUESTION"));
-                string hidden = Ask("Hidden " + Guid.NewGuid().ToString("N"));
-                HeadlessPlatform.Advance(TimeSpan.FromMinutes(30));
-                Assert.DoesNotContain(page.qnaList, q => q.question_Title == hidden);
-
-                HeadlessPlatform.Back();
-                TestApp.Settle();
-                string shown = Ask("Shown " + Guid.NewGuid().ToString("N"));
-                HeadlessPlatform.Advance(TimeSpan.FromMinutes(30));
-                Assert.Contains(page.qnaList, q => q.question_Title == shown);
+                TestApp.ReloadsEveryHalfHourOnlyWhileShown(() => TestApp.Click(Views<Button>().Single(b => b.Text == "POST A QUESTION")),
+                    () => Ask("Question " + Guid.NewGuid().ToString("N")), title => page.qnaList.Any(q => q.question_Title == title));
             }
             finally
             {

@@ -77,16 +77,7 @@ namespace MultiEventsApp.Tests
                 TestApp.SignIn();
                 TestApp.Menu("Social Feed");
                 var page = (BQSocialFeedPage)TestApp.Page;
-                TestApp.Click("btn");
-                string hidden = Post();
-                HeadlessPlatform.Advance(TimeSpan.FromMinutes(30));
-                Assert.DoesNotContain(page.feeds, f => f.feed_id == hidden);
-
-                HeadlessPlatform.Back();
-                TestApp.Settle();
-                string shown = Post();
-                HeadlessPlatform.Advance(TimeSpan.FromMinutes(30));
-                Assert.Contains(page.feeds, f => f.feed_id == shown);
+                TestApp.ReloadsEveryHalfHourOnlyWhileShown(() => TestApp.Click("btn"), Post, id => page.feeds.Any(f => f.feed_id == id));
             }
             finally
             {

@@ -123,6 +123,22 @@ namespace MultiEventsApp.Tests
             Settle();
         }
 
+        // The shown page's half-hourly reload: a record added while cover's page hides it is not loaded
+        // after half an hour; back on the page, the next one is.
+        public static void ReloadsEveryHalfHourOnlyWhileShown(Action cover, Func<string> add, Func<string, bool> loaded)
+        {
+            cover();
+            string hidden = add();
+            HeadlessPlatform.Advance(TimeSpan.FromMinutes(30));
+            Assert.False(loaded(hidden));
+
+            HeadlessPlatform.Back();
+            Settle();
+            string shown = add();
+            HeadlessPlatform.Advance(TimeSpan.FromMinutes(30));
+            Assert.True(loaded(shown));
+        }
+
         // The newest message the mail stand-in received for an address, or null.
         public static JObject LastMail(string to)
         {
