@@ -1,5 +1,5 @@
 // Parse Server for MultiEventsApp on the local PostgreSQL.
-// The keys are the ones in 001_MultiEventsApp/src/Constants.cs, so the app keeps its own values.
+// The keys are the ones in MultiEventsApp/src/Constants.cs, so the app keeps its own values.
 // Log to the console only (start.sh sends it to server/logs/parse-server.log).
 process.env.PARSE_SERVER_LOGS_FOLDER = 'null';
 const express = require('express');
