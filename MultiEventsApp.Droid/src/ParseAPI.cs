@@ -147,20 +147,20 @@ namespace MultiEventsApp.Droid
 
         public async Task<bool> IsEmailAlreadyRegisteredAsync(string email)
         {
-            bool flag = false;
+            bool isRegistered = false;
             try
             {
                 var users = await ParseUser.Query.WhereEqualTo("email", email).FindAsync();
                 if (users.Count() > 0)
                 {
-                    flag = true;
+                    isRegistered = true;
                 }
-                return flag;
+                return isRegistered;
             }
             catch(Exception ex)
             {
                 Console.Error.WriteLine("\t\t\t\tERROR {0}", ex.Message);
-                return flag;
+                return isRegistered;
             }
         }
 
@@ -169,18 +169,18 @@ namespace MultiEventsApp.Droid
             List<BQStore> stores = null;
             try
             {
-                var users = await ParseObject.GetQuery("GaldeDor_store_information").Limit(1000).FindAsync();
+                var storeRows = await ParseObject.GetQuery("GaldeDor_store_information").Limit(1000).FindAsync();
                 stores = new List<BQStore>();
-                foreach (var user in users)
+                foreach (var storeRow in storeRows)
                 {
                     stores.Add(new BQStore
                     {
-                        NewStoreCode =user["NewStoreCode"].ToString(),
-                        OldStoreCode = user["OldStoreCode"].ToString(),
-                        StoreName = user["StoreName"].ToString(),
-                        Format = user["Format"].ToString(),
-                        Region = user["Region"].ToString(),
-                        Division = user["Division"].ToString()
+                        NewStoreCode =storeRow["NewStoreCode"].ToString(),
+                        OldStoreCode = storeRow["OldStoreCode"].ToString(),
+                        StoreName = storeRow["StoreName"].ToString(),
+                        Format = storeRow["Format"].ToString(),
+                        Region = storeRow["Region"].ToString(),
+                        Division = storeRow["Division"].ToString()
                     });
                 }
                 return stores;
@@ -194,20 +194,20 @@ namespace MultiEventsApp.Droid
 
         public async Task<bool> IsEmployeeRegisteredAsync(string employee_no)
         {
-            bool flag = false;
+            bool isRegistered = false;
             try
             {
                 var users = await ParseObject.GetQuery("user_informations").WhereEqualTo("employee_number", employee_no).FindAsync();
                 if (users.Count() > 0)
                 {
-                    flag = true;
+                    isRegistered = true;
                 }
-                return flag;
+                return isRegistered;
             }
             catch (Exception ex)
             {
                 Console.Error.WriteLine("\t\t\t\tERROR {0}", ex.Message);
-                return flag;
+                return isRegistered;
             }
         }
 
@@ -250,15 +250,15 @@ namespace MultiEventsApp.Droid
             try
             {
                 var detailsQuery = await ParseObject.GetQuery("user_accomodations").WhereEqualTo("user_id", userID).FindAsync();
-                foreach (var conference in detailsQuery)
+                foreach (var accomodationRow in detailsQuery)
                 {
                     accomodation = new BQUserAccomodation();
-                    accomodation.Name = conference["name"].ToString();
-                    accomodation.AddressLine1 = conference["address_line_1"].ToString();
-                    accomodation.AddressLine2 = conference["address_line_2"].ToString();
-                    accomodation.AddressLine3 = conference["address_line_3"].ToString();
-                    accomodation.PostCode = conference["post_code"].ToString();
-                    accomodation.group = conference["group"].ToString();
+                    accomodation.Name = accomodationRow["name"].ToString();
+                    accomodation.AddressLine1 = accomodationRow["address_line_1"].ToString();
+                    accomodation.AddressLine2 = accomodationRow["address_line_2"].ToString();
+                    accomodation.AddressLine3 = accomodationRow["address_line_3"].ToString();
+                    accomodation.PostCode = accomodationRow["post_code"].ToString();
+                    accomodation.group = accomodationRow["group"].ToString();
                 }
                 return accomodation;
             }
@@ -275,15 +275,15 @@ namespace MultiEventsApp.Droid
             try
             {
                 var venueQuery = await ParseObject.GetQuery("Venue").WhereEqualTo("application_id", conferenceID).FindAsync();
-                foreach (var conference in venueQuery)
+                foreach (var venueRow in venueQuery)
                 {
                     venue = new BQVenue();
-                    venue.VenueName = conference["venuename"].ToString();
-                    venue.Latitude = conference["latitude"].ToString();
-                    venue.Longitude = conference["longitude"].ToString();
+                    venue.VenueName = venueRow["venuename"].ToString();
+                    venue.Latitude = venueRow["latitude"].ToString();
+                    venue.Longitude = venueRow["longitude"].ToString();
                     venue.Address = "1 Sample Road, Exampletown EX1 1AA";
-                    venue.RoomName = conference["roomname"].ToString();
-                    venue.Telephone = conference["telephone"].ToString();
+                    venue.RoomName = venueRow["roomname"].ToString();
+                    venue.Telephone = venueRow["telephone"].ToString();
                 }
                 return venue;
             }
@@ -298,9 +298,7 @@ namespace MultiEventsApp.Droid
         {
             try
             {
-                var user = await ParseUser.Query.WhereEqualTo("username", username).FindAsync();
-
-                var results = user;
+                var results = await ParseUser.Query.WhereEqualTo("username", username).FindAsync();
                 if (results.Count() > 0)
                 {
                     ParseUser parseuser = results.Cast<ParseUser>().First();
@@ -627,8 +625,8 @@ namespace MultiEventsApp.Droid
             List<BQAgenda> agendaList = new List<BQAgenda>();
             try
             {
-                string[] arr = { Common.newUser.userAccomodation.group, "All" };
-                var query = ParseObject.GetQuery("Agenda").WhereEqualTo("application_id", conferenceId).WhereContainedIn("group", arr);
+                string[] groups = { Common.newUser.userAccomodation.group, "All" };
+                var query = ParseObject.GetQuery("Agenda").WhereEqualTo("application_id", conferenceId).WhereContainedIn("group", groups);
                 query = query.Limit(1000);
                 var agendaListQuery = await query.FindAsync();
                 foreach (var agenda in agendaListQuery)
@@ -899,25 +897,25 @@ namespace MultiEventsApp.Droid
 
                 var likesList = await getSocialFeedsLike(conferenceId);
 
-                foreach (BQSocialFeed po in socialFeeds)
+                foreach (BQSocialFeed feed in socialFeeds)
                 {
-                        foreach (BQSocialFeedLike l in likesList.Where(t => t.feed_id.Equals(po.feed_id)
+                        foreach (BQSocialFeedLike l in likesList.Where(t => t.feed_id.Equals(feed.feed_id)
                             && t.user_id.Equals(Common.newUser.ID)))
                         {
-                        po.feedLike_id = l.feedLike_id;
-                        po.isCurrentUserLiked = l.isCurrentUserLiked;
-                        po.isLikeOrUnlike();
+                        feed.feedLike_id = l.feedLike_id;
+                        feed.isCurrentUserLiked = l.isCurrentUserLiked;
+                        feed.isLikeOrUnlike();
                         }
-                        var likeList =  likesList.Where(t=>t.feed_id.Equals(po.feed_id) && t.isCurrentUserLiked  == 1);
-                        po.likes_count = likeList.Count();
+                        var likeList =  likesList.Where(t=>t.feed_id.Equals(feed.feed_id) && t.isCurrentUserLiked  == 1);
+                        feed.likes_count = likeList.Count();
                 }
 
-                var userFunction = await getAllUserFunction();
-                foreach(BQSocialFeed po in socialFeeds)
+                var userFunctions = await getAllUserFunction();
+                foreach(BQSocialFeed feed in socialFeeds)
                 {
-                        foreach (BQUserFunction function in userFunction.Where(t => t.UserID.Equals(po.user.ID)))
+                        foreach (BQUserFunction function in userFunctions.Where(t => t.UserID.Equals(feed.user.ID)))
                         {
-                            po.store = function.BusinessArea;
+                            feed.store = function.BusinessArea;
                         }
                 }
 
@@ -938,11 +936,11 @@ namespace MultiEventsApp.Droid
                 var users = await query.FindAsync();
                 foreach (var user in users)
                 {
-                    BQUserFunction userFunctionIs = new BQUserFunction();
-                    userFunctionIs.BusinessArea = user["business_area"].ToString();
-                    userFunctionIs.UserID = user["user_id"].ToString();
-                    userFunctionIs.ID = user.ObjectId;
-                    userFunctions.Add(userFunctionIs);
+                    BQUserFunction userFunction = new BQUserFunction();
+                    userFunction.BusinessArea = user["business_area"].ToString();
+                    userFunction.UserID = user["user_id"].ToString();
+                    userFunction.ID = user.ObjectId;
+                    userFunctions.Add(userFunction);
                 }
 
                 return userFunctions;
@@ -1015,7 +1013,7 @@ namespace MultiEventsApp.Droid
                     if (imageFile == null)
                         socialFeedObj["feed_img"] = "";
                     else
-                        socialFeedObj["feed_img"] = imageFile.Url.AbsoluteUri.ToString();
+                        socialFeedObj["feed_img"] = imageFile.Url.AbsoluteUri;
                 }
                 await socialFeedObj.SaveAsync();
                 socialFeed.feed_id = socialFeedObj.ObjectId;
@@ -1114,12 +1112,12 @@ namespace MultiEventsApp.Droid
         }
 
 
-        public async Task<string> IsAlreadyAnsweredAsync(string questionId)
+        public async Task<string> IsAlreadyAnsweredAsync(string userId)
         {
             string result = "";
             try
             {
-                var competition = await ParseObject.GetQuery("CompetitionQuestionsAnswer").WhereEqualTo("user_id", questionId).FindAsync();
+                var competition = await ParseObject.GetQuery("CompetitionQuestionsAnswer").WhereEqualTo("user_id", userId).FindAsync();
                 if (competition.Count() > 0)
                 {
                     foreach (var q in competition)
@@ -1142,11 +1140,11 @@ namespace MultiEventsApp.Droid
             {
                 var plans = await ParseObject.GetQuery("FloorPlans").WhereEqualTo("application_id", applicationId).FindAsync();
 
-                int ii = 1;
+                int planNumber = 1;
                 foreach (var plan in plans)
                 {
                     BQAbout aboutPlan = new BQAbout();
-                    if (ii > 3)
+                    if (planNumber > 3)
                     {
                         break;
                     }
@@ -1154,7 +1152,7 @@ namespace MultiEventsApp.Droid
                     aboutPlan.floor_img = plan["floor_img"].ToString();
                     aboutPlan.floor_description = "Floor Description";
                     aboutFloorPlanList.Add(aboutPlan);
-                    ii++;
+                    planNumber++;
                 }
                 return aboutFloorPlanList;
             }
@@ -1234,10 +1232,10 @@ namespace MultiEventsApp.Droid
             {
                 try
                 {
-                    string[] arr = { Common.newUser.userAccomodation.group, "All" };
-                    var query =  ParseObject.GetQuery("InAppAlerts").WhereEqualTo("application_id", applicationId).WhereContainedIn("group", arr);
-                    var inAppAlertAgenda = await query.FindAsync();
-                    foreach (var alert in inAppAlertAgenda)
+                    string[] groups = { Common.newUser.userAccomodation.group, "All" };
+                    var query =  ParseObject.GetQuery("InAppAlerts").WhereEqualTo("application_id", applicationId).WhereContainedIn("group", groups);
+                    var inAppAlerts = await query.FindAsync();
+                    foreach (var alert in inAppAlerts)
                     {
                         BQPushMessage pushMessage = new BQPushMessage();
                         pushMessage.message = alert["message"].ToString();
@@ -1250,14 +1248,14 @@ namespace MultiEventsApp.Droid
 
                     var deliveredMsg = await getPushMessageDeliveredStatus(applicationId);
 
-                    foreach(BQPushMessage pmAll in pushMessageList)
+                    foreach(BQPushMessage message in pushMessageList)
                     {
-                        foreach (BQPushMessage pmNot in deliveredMsg)
+                        foreach (BQPushMessage deliveryStatus in deliveredMsg)
                         {
-                            if(pmNot.messageId.Equals(pmAll.messageId))
+                            if(deliveryStatus.messageId.Equals(message.messageId))
                             {
-                                pmAll.isMessageDelivered = pmNot.isMessageDelivered;
-                                pmAll.message_user_Id = pmNot.message_user_Id;
+                                message.isMessageDelivered = deliveryStatus.isMessageDelivered;
+                                message.message_user_Id = deliveryStatus.message_user_Id;
                             }
                         }
                     }
@@ -1399,7 +1397,6 @@ namespace MultiEventsApp.Droid
             }
             catch (Exception ex)
             {
-                String kk = ex.Message;
                 return searchList;
             }
 

@@ -29,7 +29,7 @@ namespace MultiEventsApp
         Task<BQAgendaDocumentList> GetAgendaDocumentAsync(string agendaId);
         Task<string> SaveAgendaFeedbackAsync(BQFeedbackAgenda agendaFeedback);
         Task<ObservableCollection<BQQnA>> GetQuestionAnswersAsync(string agendaId);
-        Task<BQQnALikeList> GetQuestionLikesAsync(string agendaId);
+        Task<BQQnALikeList> GetQuestionLikesAsync(string applicationId);
         Task<string> UpdateQnALikeAsync(BQQnALikeUpdate qnaLikeUpdate);
 
 
@@ -41,7 +41,7 @@ namespace MultiEventsApp
         Task<string> postAndUpdateSocialFeed(BQSocialFeed socialFeed);
         Task<List<BQCompetationQuestion>> GetCompetitionQuestionListAsync(string competitionId);
         Task<string> submitAnswerAsync(BQSubmitAnswer answer);
-        Task<string> IsAlreadyAnsweredAsync(string questionId);
+        Task<string> IsAlreadyAnsweredAsync(string userId);
 
         Task<List<BQAbout>> GetAboutFloorPlanAsync(string applicationId);
         Task<BQAbout> GetAboutConferenceAsync(string applicationId);

@@ -175,9 +175,9 @@ namespace MultiEventsApp{
 			return parseAPIObject.GetQuestionAnswersAsync(agendaId);
 		}
 
-		public Task<BQQnALikeList> GetQuestionLikesAsync(string agendaId)
+		public Task<BQQnALikeList> GetQuestionLikesAsync(string applicationId)
 		{
-			return parseAPIObject.GetQuestionLikesAsync(agendaId);
+			return parseAPIObject.GetQuestionLikesAsync(applicationId);
 		}
 
 		public Task<string> UpdateQnALikeAsync(BQQnALikeUpdate qnaLikeUpdate)
@@ -201,9 +201,9 @@ namespace MultiEventsApp{
 			return parseAPIObject.submitAnswerAsync(answer);
 		}
 
-		public Task<string>IsAlreadyAnsweredAsync(string questionId)
+		public Task<string>IsAlreadyAnsweredAsync(string userId)
 		{
-			return parseAPIObject.IsAlreadyAnsweredAsync(questionId);
+			return parseAPIObject.IsAlreadyAnsweredAsync(userId);
 		}
 
 		public Task<List<BQAbout>> GetAboutFloorPlanAsync(string applicationId)
