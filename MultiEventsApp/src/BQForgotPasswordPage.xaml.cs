@@ -13,13 +13,13 @@ namespace MultiEventsApp
 
 			// Common.newUser and its ForgotEmailAddress must be set before this page is built. The
 			// request page sets them just before pushing it.
-			var str = string.Format ("{0}.", Common.newUser.ForgotEmailAddress);
+			var emailText = string.Format ("{0}.", Common.newUser.ForgotEmailAddress);
 
 			FormattedString formattedString = new FormattedString ();
 			// OnPlatform values are in iOS, Android, Windows order. The middle span shows the
 			// address in bold at a larger size.
 			formattedString.Spans.Add(new Span { Text = "We have sent a temporary password to ", ForegroundColor = Color.FromHex("#3C3C3C"), FontFamily = Device.OnPlatform<string>("ArialMT", "arial.ttf#arial", "\\Assets\\Fonts\\arial.ttf#arial"), FontSize = Device.OnPlatform<int>(17, 17, 21) });
-			formattedString.Spans.Add(new Span { Text = str, ForegroundColor = Color.FromHex("#3C3C3C"), FontFamily = Device.OnPlatform<string>("Arial-BoldMT", "arial-bold.ttf#arial-bold", "\\Assets\\Fonts\\arial-bold.ttf#arial"), FontSize = Device.OnPlatform<int>(21, 21, 25) });
+			formattedString.Spans.Add(new Span { Text = emailText, ForegroundColor = Color.FromHex("#3C3C3C"), FontFamily = Device.OnPlatform<string>("Arial-BoldMT", "arial-bold.ttf#arial-bold", "\\Assets\\Fonts\\arial-bold.ttf#arial"), FontSize = Device.OnPlatform<int>(21, 21, 25) });
 			formattedString.Spans.Add(new Span { Text = "You should receive this in a few minutes. If you still haven’t received an email, please tap the re-send button below. ", ForegroundColor = Color.FromHex("#3C3C3C"), FontFamily = Device.OnPlatform<string>("ArialMT", "arial.ttf#arial", "\\Assets\\Fonts\\arial.ttf#arial"), FontSize = Device.OnPlatform<int>(17, 17, 21) });
 			lblTitle.FormattedText = formattedString;
 

@@ -78,8 +78,8 @@ namespace MultiEventsApp
         /// </summary>
         private bool isPasswordValid(Entry txtFld)
         {
-            string emailAddress = txtFld.Text;
-            Match match = new Regex(@"^.*(?=.{8,16})(?=.*[A-Z])(?=.*[0-9]).*$").Match(emailAddress);
+            string password = txtFld.Text;
+            Match match = new Regex(@"^.*(?=.{8,16})(?=.*[A-Z])(?=.*[0-9]).*$").Match(password);
             if (match.Success)
             {
                 return true;
@@ -263,8 +263,7 @@ namespace MultiEventsApp
         {
             if (Common.stores == null)
             {
-                var result = await App.ParseApiManagerObject.GetAllStoresAsync();
-                Common.stores = result;
+                Common.stores = await App.ParseApiManagerObject.GetAllStoresAsync();
             }
         }
 

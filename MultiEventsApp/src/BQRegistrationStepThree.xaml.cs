@@ -7,7 +7,7 @@ namespace MultiEventsApp
 {
 	public partial class BQRegistrationStepThree : ContentPage
 	{
-		List<string> array = new List<string>();
+		List<string> dietaryOptions = new List<string>();
 
 		bool isAgreeTnC;
 		bool isAgreeRecentlyPromo;
@@ -32,19 +32,19 @@ namespace MultiEventsApp
 
 			// The order matters: the register handler and the picker handler treat index 8 as
 			// "Other", so that entry must stay ninth.
-			array.Add ("None");
-			array.Add ("Vegetarian");
-			array.Add ("Vegan");
-			array.Add ("Gluten free");
-			array.Add ("Lactose free");
-			array.Add ("Dairy free");
-			array.Add ("Halal");
-			array.Add ("Kosher");
-			array.Add ("Other");
+			dietaryOptions.Add ("None");
+			dietaryOptions.Add ("Vegetarian");
+			dietaryOptions.Add ("Vegan");
+			dietaryOptions.Add ("Gluten free");
+			dietaryOptions.Add ("Lactose free");
+			dietaryOptions.Add ("Dairy free");
+			dietaryOptions.Add ("Halal");
+			dietaryOptions.Add ("Kosher");
+			dietaryOptions.Add ("Other");
 
 			IndustryTypePicker1.SelectedIndexChanged += OnPickerSelectedIndexChanged;
-			foreach (string item in array) {
-				IndustryTypePicker1.Items.Add (String.Format ("{0}", item));
+			foreach (string item in dietaryOptions) {
+				IndustryTypePicker1.Items.Add (item);
 			}
 			// Starting at index 0 ("None") means a dietary value is always sent unless the user
 			// selects "Other".
@@ -117,14 +117,14 @@ namespace MultiEventsApp
 			bool doSubmitServerCall = false;
 
 			int selectedIndex = IndustryTypePicker1.SelectedIndex;
-			string selectedObject = "";
+			string dietaryRequirement = "";
 			// Index 8 takes the free text from the "Other" field, which may be empty. Index -1
 			// (nothing selected) leaves an empty string.
 			if (selectedIndex < 9) {
 				if (selectedIndex == 8) {
-					selectedObject = txtfldother.Text;
+					dietaryRequirement = txtfldother.Text;
 				} else if (selectedIndex != -1) {
-					selectedObject = IndustryTypePicker1.Items [IndustryTypePicker1.SelectedIndex];
+					dietaryRequirement = IndustryTypePicker1.Items [IndustryTypePicker1.SelectedIndex];
 				}
 			}
 
@@ -134,7 +134,7 @@ namespace MultiEventsApp
 				if (! string.IsNullOrEmpty (txtfldContactName.Text)) {
 					if (isAgreeTnC) {
 						user_Info = new BQUserInformation ();
-						user_Info.DietryRequirements = selectedObject;
+						user_Info.DietryRequirements = dietaryRequirement;
 						user_Info.EmergencyContactName = txtfldContactName.Text;
 						user_Info.EmergencyContactNumber = txtfldContactNumber.Text;
 						user_Info.IsNew = isAgreeNew;
@@ -165,16 +165,16 @@ namespace MultiEventsApp
 				// be created first because its ID is then copied into the function and information
 				// records. Any reply other than "Success" stops the chain. Records already saved
 				// are not undone.
-				var result0 = await App.ParseApiManagerObject.RegisterUserAsync (currentUser);
-				if (result0 == "Success") {
+				var registerResult = await App.ParseApiManagerObject.RegisterUserAsync (currentUser);
+				if (registerResult == "Success") {
 					var user_Func = currentUser.userFunction;
 					user_Func.UserID = currentUser.ID;
-					var result1 = await App.ParseApiManagerObject.SaveUserFunctionAsync (user_Func);
-					if (result1.Equals ("Success")) {
+					var saveFunctionResult = await App.ParseApiManagerObject.SaveUserFunctionAsync (user_Func);
+					if (saveFunctionResult.Equals ("Success")) {
 						user_Info.UserID = currentUser.ID;
 						user_Info.EmployeeNumber = currentUser.EmployeeNumber;
-						var result2 = await App.ParseApiManagerObject.SaveUserInformationAsync (user_Info);
-						if (result2.Equals ("Success")) {
+						var saveInformationResult = await App.ParseApiManagerObject.SaveUserInformationAsync (user_Info);
+						if (saveInformationResult.Equals ("Success")) {
 							callSuccess = true;
 						}
 					}
@@ -260,8 +260,8 @@ namespace MultiEventsApp
 		/// </summary>
 		void OnPickerSelectedIndexChanged (object sender, EventArgs args)
 		{
-			var value =((Picker)sender).SelectedIndex;
-			if (value == 8) {
+			var selectedIndex =((Picker)sender).SelectedIndex;
+			if (selectedIndex == 8) {
 				otherStackLayout.IsVisible = true;
 			} else {
 				otherStackLayout.IsVisible = false;

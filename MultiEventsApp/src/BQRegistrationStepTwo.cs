@@ -13,7 +13,7 @@ namespace MultiEventsApp
         private Picker pickerBusinessArea, pickerJobRole, pickerDivision, pickerRegion, pickerStoreNumber,pickerFunction;
         private Entry entryFunction, entryName, entryJobRole;
         private ActivityIndicator loadingIndicator;
-        private List<string> businessArea = new List<string>();
+        private List<string> businessAreas = new List<string>();
         private List<string> arrayRetailStoreJobRole = new List<string>();
         private List<string> arrayRetailFieldJobRole = new List<string>();
         private List<string> arrayFunction = new List<string>();
@@ -25,10 +25,10 @@ namespace MultiEventsApp
             NavigationPage.SetTitleIcon(this, Constants.NAV_IMAGE);
             NavigationPage.SetHasNavigationBar (this, false);
             syncStores();
-            businessArea.Add("Retail - Store");
-            businessArea.Add("SSO");
-            businessArea.Add("Retail - Field");
-            businessArea.Add("Group");
+            businessAreas.Add("Retail - Store");
+            businessAreas.Add("SSO");
+            businessAreas.Add("Retail - Field");
+            businessAreas.Add("Group");
 
             arrayRetailStoreJobRole.Add("Unit Manager");
             arrayRetailStoreJobRole.Add("Deputy Manager");
@@ -71,7 +71,7 @@ namespace MultiEventsApp
             };
             stackLayoutActionBar.GestureRecognizers.Add(tapActionBarHome);
             createLabel();
-            showPicker(businessArea);
+            showPicker(businessAreas);
             createNextButton();
             App.PlatformManagerObject.TrackEvent(Constants.CustomEvent_RegistrationStep2Screen);
         }
@@ -112,7 +112,7 @@ namespace MultiEventsApp
             // added. Otherwise fields from the previous area would stay on screen under the new
             // ones.
             removeAllChild();
-			// The index follows the order of the businessArea list built in the constructor: 0 is
+			// The index follows the order of the businessAreas list built in the constructor: 0 is
 			// "Retail - Store", 1 "SSO", 2 "Retail - Field", 3 "Group". Reordering that list
 			// changes which fields each area gets here, in the division and region handlers, and
 			// in the switch in OnbtnNextToRegThreeClicked.
@@ -121,18 +121,18 @@ namespace MultiEventsApp
                 // If the store fetch has not finished, Common.stores is still null and the
                 // division picker starts empty. syncStores fills it when the fetch completes.
                 showPickerDivision(Common.stores);
-                // businessArea is passed only to satisfy the parameter. showPickerRegion and
+                // businessAreas is passed only to satisfy the parameter. showPickerRegion and
                 // showPickerStoreNumber build empty, disabled pickers, which are filled later from
                 // the division and region handlers.
-                showPickerRegion(businessArea);
-                showPickerStoreNumber(businessArea);
+                showPickerRegion(businessAreas);
+                showPickerStoreNumber(businessAreas);
             }else if (selectedIndex == 1) {
                 showPickerFunction(arrayFunction);
                 createKingfisherJobRoleEntry();
             } else if (selectedIndex == 2) {
                 showPickerJobRole(arrayRetailFieldJobRole);
                 showPickerDivision(Common.stores);
-                showPickerRegion(businessArea);
+                showPickerRegion(businessAreas);
             } else if (selectedIndex == 3) {
                 createKingfisherFunctionEntry();
                 createKingfisherJobRoleEntry();
@@ -155,7 +155,7 @@ namespace MultiEventsApp
         {
             Picker picker = (Picker)sender;
             int selectedIndex = picker.SelectedIndex;
-            string str = picker.Items[selectedIndex];
+            string selectedDivision = picker.Items[selectedIndex];
             // Only business areas 0 and 2 show a division picker. Any other index skips the
             // rebuild and still fills the existing region picker.
             var businessAreaIndex = pickerBusinessArea.SelectedIndex;
@@ -173,8 +173,8 @@ namespace MultiEventsApp
                 {
                     parentStackLayout.Children.Remove(childStackLayoutNextButton);
                 }
-                showPickerRegion(businessArea);
-                showPickerStoreNumber(businessArea);
+                showPickerRegion(businessAreas);
+                showPickerStoreNumber(businessAreas);
                 createNextButton();
             }
             else if(businessAreaIndex == 2)
@@ -187,13 +187,13 @@ namespace MultiEventsApp
                 {
                     parentStackLayout.Children.Remove(childStackLayoutNextButton);
                 }
-                showPickerRegion(businessArea);
+                showPickerRegion(businessAreas);
                 createNextButton();
             }
-            // Distinct compares BQStore instances, and the BQStore type does not appear in this
-            // file. Duplicate regions are instead handled by the remove-then-add below: each
-            // region name appears only once, and a repeated region moves to the end of the list.
-            foreach (BQStore store in Common.stores.Where(x => x.Division == str).Distinct())
+            // Distinct compares BQStore instances, so it drops no repeated region. Duplicate regions
+            // are instead handled by the remove-then-add below: each region name appears only once,
+            // and a repeated region moves to the end of the list.
+            foreach (BQStore store in Common.stores.Where(x => x.Division == selectedDivision).Distinct())
             {
                 pickerRegion.Items.Remove(store.Region);
                 pickerRegion.Items.Add(store.Region);
@@ -212,7 +212,7 @@ namespace MultiEventsApp
         {
             Picker picker = (Picker)sender;
             int selectedIndex = picker.SelectedIndex;
-            string str = picker.Items[selectedIndex];
+            string selectedRegion = picker.Items[selectedIndex];
             var businessAreaIndex = pickerBusinessArea.SelectedIndex;
             if (businessAreaIndex == 0)
             {
@@ -224,12 +224,12 @@ namespace MultiEventsApp
                 {
                     parentStackLayout.Children.Remove(childStackLayoutNextButton);
                 }
-                showPickerStoreNumber(businessArea);
+                showPickerStoreNumber(businessAreas);
                 createNextButton();
             }
             // Stores are matched on region name alone, not on the chosen division, so a region
             // name shared by two divisions lists the stores of both.
-            foreach (BQStore store in Common.stores.Where(x => x.Region == str).Distinct())
+            foreach (BQStore store in Common.stores.Where(x => x.Region == selectedRegion).Distinct())
             {
                 // pickerStoreNumber is null only if no store-number picker has ever been built.
                 // The Contains check keeps each store code unique in the list.
@@ -299,15 +299,15 @@ namespace MultiEventsApp
         /// </summary>
         void showPicker(List<string> arrayList)
         {
-            var str = new FormattedString();
-            str.Spans.Add(new Span() { Text = "Business area ", ForegroundColor = Color.FromHex("#3C3C3C") });
-            str.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
+            var labelText = new FormattedString();
+            labelText.Spans.Add(new Span() { Text = "Business area ", ForegroundColor = Color.FromHex("#3C3C3C") });
+            labelText.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
 
             Label label = new Label
             {
                 VerticalOptions = LayoutOptions.Start,
                 WidthRequest = this.Width - 20,
-                FormattedText = str,
+                FormattedText = labelText,
                 FontSize = Device.OnPlatform(15, 15, 18),
                 FontFamily = Device.OnPlatform("ArialMT", "arial.ttf#arial", "\\Assets\\Fonts\\arial.ttf#arial")
             };
@@ -323,7 +323,7 @@ namespace MultiEventsApp
 
             foreach (string business in arrayList)
             {
-                picker.Items.Add(("" + business).ToString());
+                picker.Items.Add(business);
             }
 
             StackLayout stackLayout = new StackLayout
@@ -350,14 +350,14 @@ namespace MultiEventsApp
         void showPickerJobRole(List<string> arrayList)
         {
 
-            var str = new FormattedString();
-            str.Spans.Add(new Span() { Text = "Job role ", ForegroundColor = Color.FromHex("#3C3C3C") });
-            str.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
+            var labelText = new FormattedString();
+            labelText.Spans.Add(new Span() { Text = "Job role ", ForegroundColor = Color.FromHex("#3C3C3C") });
+            labelText.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
 
 			Label label = new Label {
 				VerticalOptions = LayoutOptions.Start,
                 WidthRequest = this.Width - 20,
-                FormattedText = str,
+                FormattedText = labelText,
                 FontSize = Device.OnPlatform(15, 15, 18),
                 FontFamily = Device.OnPlatform("ArialMT", "arial.ttf#arial", "\\Assets\\Fonts\\arial.ttf#arial")
             };
@@ -371,7 +371,7 @@ namespace MultiEventsApp
             picker.SelectedIndexChanged += OnPickerRetailStoreJobRoleSelectedIndexChanged;
 
 			foreach (string jobRole in arrayList) {
-                picker.Items.Add(("" + jobRole).ToString());
+                picker.Items.Add(jobRole);
 			}
 
             if (childStackLayoutJobRole != null)
@@ -400,15 +400,15 @@ namespace MultiEventsApp
         /// </summary>
         void showPickerDivision(List<BQStore> arrayList)
         {
-            var str = new FormattedString();
-            str.Spans.Add(new Span() { Text = "Division ", ForegroundColor = Color.FromHex("#3C3C3C") });
-            str.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
+            var labelText = new FormattedString();
+            labelText.Spans.Add(new Span() { Text = "Division ", ForegroundColor = Color.FromHex("#3C3C3C") });
+            labelText.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
 
             Label label = new Label
             {
                 VerticalOptions = LayoutOptions.Start,
                 WidthRequest = this.Width - 20,
-                FormattedText = str,
+                FormattedText = labelText,
                 FontSize = Device.OnPlatform(15, 15, 18),
                 FontFamily = Device.OnPlatform("ArialMT", "arial.ttf#arial", "\\Assets\\Fonts\\arial.ttf#arial")
             };
@@ -456,15 +456,15 @@ namespace MultiEventsApp
         /// </summary>
         void showPickerRegion(List<string> arrayList)
         {
-            var str = new FormattedString();
-            str.Spans.Add(new Span() { Text = "Region ", ForegroundColor = Color.FromHex("#3C3C3C") });
-            str.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
+            var labelText = new FormattedString();
+            labelText.Spans.Add(new Span() { Text = "Region ", ForegroundColor = Color.FromHex("#3C3C3C") });
+            labelText.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
 
             Label label = new Label
             {
                 VerticalOptions = LayoutOptions.Start,
                 WidthRequest = this.Width - 20,
-                FormattedText = str,
+                FormattedText = labelText,
                 FontSize = Device.OnPlatform(15, 15, 18),
                 FontFamily = Device.OnPlatform("ArialMT", "arial.ttf#arial", "\\Assets\\Fonts\\arial.ttf#arial")
             };
@@ -502,15 +502,15 @@ namespace MultiEventsApp
         /// </summary>
         void showPickerStoreNumber(List<string> arrayList)
         {
-            var str = new FormattedString();
-            str.Spans.Add(new Span() { Text = "Store number ", ForegroundColor = Color.FromHex("#3C3C3C") });
-            str.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
+            var labelText = new FormattedString();
+            labelText.Spans.Add(new Span() { Text = "Store number ", ForegroundColor = Color.FromHex("#3C3C3C") });
+            labelText.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
 
             Label label = new Label
             {
                 VerticalOptions = LayoutOptions.Start,
                 WidthRequest = this.Width - 20,
-                FormattedText = str,
+                FormattedText = labelText,
                 FontSize = Device.OnPlatform(15, 15, 18),
                 FontFamily = Device.OnPlatform("ArialMT", "arial.ttf#arial", "\\Assets\\Fonts\\arial.ttf#arial")
             };
@@ -546,15 +546,15 @@ namespace MultiEventsApp
         /// </summary>
         void showPickerFunction(List<string> arrayList)
         {
-            var str = new FormattedString();
-            str.Spans.Add(new Span() { Text = "Function ", ForegroundColor = Color.FromHex("#3c3c3c") });
-            str.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
+            var labelText = new FormattedString();
+            labelText.Spans.Add(new Span() { Text = "Function ", ForegroundColor = Color.FromHex("#3c3c3c") });
+            labelText.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
 
             Label label = new Label
             {
                 VerticalOptions = LayoutOptions.Start,
                 WidthRequest = this.Width - 20,
-                FormattedText = str,
+                FormattedText = labelText,
                 FontSize = Device.OnPlatform(15, 15, 18),
                 FontFamily = Device.OnPlatform("ArialMT", "arial.ttf#arial", "\\Assets\\Fonts\\arial.ttf#arial")
             };
@@ -566,9 +566,9 @@ namespace MultiEventsApp
             };
             pickerFunction = picker;
 
-            foreach (string jobRole in arrayList)
+            foreach (string function in arrayList)
             {
-                picker.Items.Add(("" + jobRole).ToString());
+                picker.Items.Add(function);
             }
 
             if (childStackLayoutFunction != null)
@@ -624,7 +624,7 @@ namespace MultiEventsApp
                 FontSize = 14
 			};
 
-			Entry driveControlNumberEntry = new Entry
+			Entry businessAreaEntry = new Entry
 			{
 				Text = "Business Area",
 				VerticalOptions = LayoutOptions.Start,
@@ -638,7 +638,7 @@ namespace MultiEventsApp
                 Spacing = 0,
                 Children = {
 					label,
-					driveControlNumberEntry
+					businessAreaEntry
 				},
 			};
             parentStackLayout.Children.Add(stackLayout);
@@ -646,12 +646,12 @@ namespace MultiEventsApp
 
         void createKingfisherEntry()
         {
-            var str = new FormattedString();
-            str.Spans.Add(new Span() { Text = "Business area", ForegroundColor = Color.FromHex("#3C3C3C"), FontFamily = Constants.FONT_ARIAL_REGULAR });
-            str.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
+            var labelText = new FormattedString();
+            labelText.Spans.Add(new Span() { Text = "Business area", ForegroundColor = Color.FromHex("#3C3C3C"), FontFamily = Constants.FONT_ARIAL_REGULAR });
+            labelText.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
             Label label = new Label
             {
-                FormattedText = str,
+                FormattedText = labelText,
                 VerticalOptions = LayoutOptions.Start,
                 WidthRequest = this.Width - 20,
                 FontSize = 14
@@ -684,12 +684,12 @@ namespace MultiEventsApp
 
         void createKingfisherNameEntry()
         {
-            var str = new FormattedString();
-            str.Spans.Add(new Span() { Text="Name ", ForegroundColor = Color.FromHex("#3C3C3C"),FontFamily = Constants.FONT_ARIAL_REGULAR });
-            str.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
+            var labelText = new FormattedString();
+            labelText.Spans.Add(new Span() { Text="Name ", ForegroundColor = Color.FromHex("#3C3C3C"),FontFamily = Constants.FONT_ARIAL_REGULAR });
+            labelText.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
             Label label = new Label
             {
-                FormattedText = str,
+                FormattedText = labelText,
                 VerticalOptions = LayoutOptions.Start,
                 WidthRequest = this.Width - 20,
                 FontSize = 14
@@ -727,12 +727,12 @@ namespace MultiEventsApp
         /// </summary>
         void createKingfisherFunctionEntry()
         {
-            var str = new FormattedString();
-            str.Spans.Add(new Span() { Text="Function ", ForegroundColor = Color.FromHex("#3C3C3C") });
-            str.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
+            var labelText = new FormattedString();
+            labelText.Spans.Add(new Span() { Text="Function ", ForegroundColor = Color.FromHex("#3C3C3C") });
+            labelText.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
             Label label = new Label
             {
-                FormattedText = str,
+                FormattedText = labelText,
                 VerticalOptions = LayoutOptions.Start,
                 FontSize = Device.OnPlatform(15, 15, 18),
                 FontFamily = Device.OnPlatform("ArialMT", "arial.ttf#arial", "\\Assets\\Fonts\\arial.ttf#arial"),
@@ -773,12 +773,12 @@ namespace MultiEventsApp
         /// </summary>
         void createKingfisherJobRoleEntry()
         {
-            var str = new FormattedString();
-            str.Spans.Add(new Span() { Text = "Job role ", ForegroundColor = Color.FromHex("#3C3C3C") });
-            str.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
+            var labelText = new FormattedString();
+            labelText.Spans.Add(new Span() { Text = "Job role ", ForegroundColor = Color.FromHex("#3C3C3C") });
+            labelText.Spans.Add(new Span() { Text = "*", ForegroundColor = Color.FromHex("#ff6600") });
             Label label = new Label
             {
-                FormattedText = str,
+                FormattedText = labelText,
                 VerticalOptions = LayoutOptions.Start,
                 FontSize = Device.OnPlatform(15, 15, 18),
                 FontFamily = Device.OnPlatform("ArialMT", "arial.ttf#arial", "\\Assets\\Fonts\\arial.ttf#arial"),
@@ -1031,9 +1031,7 @@ namespace MultiEventsApp
                 // Replaces any function stored on an earlier visit, so going back and pressing
                 // Next again keeps only the latest choices.
                 user.userFunction = function;
-                BQRegistrationStepThree rs3 = new BQRegistrationStepThree();
-
-                await Navigation.PushAsync(rs3);
+                await Navigation.PushAsync(new BQRegistrationStepThree());
             }
             else
             {

@@ -24,7 +24,7 @@ namespace MultiEventsApp
             NavigationPage.SetTitleIcon(this, Constants.NAV_IMAGE);
             stackLayoutError.IsVisible = false;
 
-            btnConferenceOverview.Clicked += OnbtnConfirmClicked;
+            btnConferenceOverview.Clicked += OnbtnConferenceOverviewClicked;
 
             // Event details are only fetched when online; otherwise the error panel is shown
             // instead and the name label stays unset.
@@ -45,7 +45,7 @@ namespace MultiEventsApp
         /// Replaces the whole root page with a new menu instance, so this page is not kept on any
         /// navigation stack.
         /// </summary>
-        void OnbtnConfirmClicked(object sender, EventArgs e)
+        void OnbtnConferenceOverviewClicked(object sender, EventArgs e)
         {
             // Go to Menu page
             Common.menuPage = new BQMenu();
@@ -61,9 +61,9 @@ namespace MultiEventsApp
         /// </summary>
         public async void getPushMessages()
         {
-            ObservableCollection<BQPushMessage> resp = await App.ParseApiManagerObject.GetPushMessages(Constants.Parse_ConferenceID);
+            ObservableCollection<BQPushMessage> messages = await App.ParseApiManagerObject.GetPushMessages(Constants.Parse_ConferenceID);
 
-            foreach (BQPushMessage message in resp)
+            foreach (BQPushMessage message in messages)
             {
                 MessagingCenter.Send<BQPushMessage>(message, "Push");
             }
