@@ -395,43 +395,36 @@ namespace MultiEventsApp
             stackLayoutTravel.Children.Add(lablTravelDetails);
 
 
-            TableView tblView = table;
-
-			TableRoot tableRoot = new TableRoot();
-			TableRoot root = tableRoot;
+			TableRoot root = new TableRoot();
 
 			TableSection tableSectionPrimaryBlank = new TableSection("");
-			TableSection tableSectionPrimaryBlankGroup = tableSectionPrimaryBlank;
-			tableSectionPrimaryBlankGroup.Add(new ViewCell { View = stackLayoutDaysToGo, Height = 50 });
+			tableSectionPrimaryBlank.Add(new ViewCell { View = stackLayoutDaysToGo, Height = 50 });
 
 			root.Add(tableSectionPrimaryBlank);
 
 			//Event Venue
 			TableSection tableSectionEventVenue = new TableSection("");
-			TableSection tableSectionEventVenueGroup = tableSectionEventVenue;
-            tableSectionEventVenueGroup.Add(new ViewCell { View = stackLayoutAccommodationDetails, Height = 200 });
+            tableSectionEventVenue.Add(new ViewCell { View = stackLayoutAccommodationDetails, Height = 200 });
 
 			root.Add(tableSectionEventVenue);
 
             TableSection tableSectionSectionVenueAccommodatin = new TableSection("");
-			TableSection tableSectionVenueAccommodationGroup = tableSectionSectionVenueAccommodatin;
-            tableSectionVenueAccommodationGroup.Add(new ViewCell { View = stackLayoutAccommodation, Height = 160 });
+            tableSectionSectionVenueAccommodatin.Add(new ViewCell { View = stackLayoutAccommodation, Height = 160 });
 
 			root.Add(tableSectionSectionVenueAccommodatin);
 
             TableSection tableSectionSectionVenueTravel = new TableSection("");
-            TableSection tableSectionVenueTravelGroup = tableSectionSectionVenueTravel;
-            tableSectionVenueTravelGroup.Add(new ViewCell { View = stackLayoutTravel, Height = 160 });
+            tableSectionSectionVenueTravel.Add(new ViewCell { View = stackLayoutTravel, Height = 160 });
 
             root.Add(tableSectionSectionVenueTravel);
             
-            tblView.Root = tableRoot;
+            table.Root = root;
 
             table.BackgroundColor = Color.FromHex("#EEEEEF");
             // Registers this page to receive push messages, which reach reloadData. A page built
             // again from the menu registers a new instance.
-            BQPushNotification assigningNotify = new BQPushNotification("No need to define",this);
-            App.ParseApiManagerObject.attachedNotify(assigningNotify);
+            BQPushNotification pushObserver = new BQPushNotification("No need to define",this);
+            App.ParseApiManagerObject.attachedNotify(pushObserver);
 
 			App.PlatformManagerObject.TrackEvent(Constants.CustomEvent_HomeScreen);
 
@@ -781,14 +774,12 @@ namespace MultiEventsApp
 		private async Task<BQUserAccomodation> GetAccomodationDetails()
 		{
 			string userID = App.ParseApiManagerObject.GetCurrentUserID();
-			BQUserAccomodation objAccomodation = await App.ParseApiManagerObject.GetAccomodationDetailsAsync(userID);
-			return objAccomodation;
+			return await App.ParseApiManagerObject.GetAccomodationDetailsAsync(userID);
 		}
 
 		private async Task<BQVenue> GetVenueDetails()
 		{
-			BQVenue objVenue = await App.ParseApiManagerObject.GetVenueDetailsAsync(Constants.Parse_ConferenceID);
-			return objVenue;
+			return await App.ParseApiManagerObject.GetVenueDetailsAsync(Constants.Parse_ConferenceID);
 		}
 
 		/// <summary>

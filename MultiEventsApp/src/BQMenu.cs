@@ -17,24 +17,24 @@ namespace MultiEventsApp
             InitializeComponent();
             menuList = new List<BQMenuItem>();
 
-            var page1 = new BQMenuItem() { Title = "Agenda", Icon = "itemIcon1.png", TargetType = typeof(BQAgendaListingsPrevious) };
-            var page2 = new BQMenuItem() { Title = "Social Feed", Icon = "itemIcon2.png", TargetType = typeof(BQSocialFeedPage) };
-            var page3 = new BQMenuItem() { Title = "QR Scanner", Icon = "itemIcon2.png", TargetType = typeof(BQQRCodeScannerPage) };
-			var page4 = new BQMenuItem() { Title = "Profile", Icon = "itemIcon1.png", TargetType = typeof(BQUserProfile ) };
-			var page5 = new BQMenuItem() { Title = "Venue", Icon = "itemIcon2.png", TargetType = typeof(BQVenuePage ) };
-			var page6 = new BQMenuItem() { Title = "Speakers", Icon = "itemIcon2.png", TargetType = typeof(BQAllSpeakers) };
-			var page7 = new BQMenuItem() { Title = "About", Icon = "itemIcon2.png", TargetType = typeof(BQAboutPage ) };
-			var page8 = new BQMenuItem() { Title = "Competition", Icon = "itemIcon2.png", TargetType = typeof(BQCompetationPage) };
+            var agendaItem = new BQMenuItem() { Title = "Agenda", Icon = "itemIcon1.png", TargetType = typeof(BQAgendaListingsPrevious) };
+            var socialFeedItem = new BQMenuItem() { Title = "Social Feed", Icon = "itemIcon2.png", TargetType = typeof(BQSocialFeedPage) };
+            var qrScannerItem = new BQMenuItem() { Title = "QR Scanner", Icon = "itemIcon2.png", TargetType = typeof(BQQRCodeScannerPage) };
+			var profileItem = new BQMenuItem() { Title = "Profile", Icon = "itemIcon1.png", TargetType = typeof(BQUserProfile ) };
+			var venueItem = new BQMenuItem() { Title = "Venue", Icon = "itemIcon2.png", TargetType = typeof(BQVenuePage ) };
+			var speakersItem = new BQMenuItem() { Title = "Speakers", Icon = "itemIcon2.png", TargetType = typeof(BQAllSpeakers) };
+			var aboutItem = new BQMenuItem() { Title = "About", Icon = "itemIcon2.png", TargetType = typeof(BQAboutPage ) };
+			var competitionItem = new BQMenuItem() { Title = "Competition", Icon = "itemIcon2.png", TargetType = typeof(BQCompetationPage) };
 
 
-            menuList.Add(page1);
-            menuList.Add(page2);
-            menuList.Add(page3);
-			menuList.Add(page4);
-			menuList.Add(page5);
-			menuList.Add(page6);
-			menuList.Add(page7);
-			menuList.Add(page8);
+            menuList.Add(agendaItem);
+            menuList.Add(socialFeedItem);
+            menuList.Add(qrScannerItem);
+			menuList.Add(profileItem);
+			menuList.Add(venueItem);
+			menuList.Add(speakersItem);
+			menuList.Add(aboutItem);
+			menuList.Add(competitionItem);
 
             navigationDrawerList.ItemsSource = menuList;
             // Both branches select Profile, whatever the flag holds.

@@ -22,46 +22,46 @@ namespace MultiEventsApp
 
             // Each transport header passes a fixed position to handleAccordion. These numbers must
             // stay in step with the branches there.
-            var panGesture = new TapGestureRecognizer();
-            panGesture.Tapped += (s, e) =>
+            var byAirTap = new TapGestureRecognizer();
+            byAirTap.Tapped += (s, e) =>
             {
                 handleAccordion(1);
             };
-            stackLayoutByAir.GestureRecognizers.Add(panGesture);
+            stackLayoutByAir.GestureRecognizers.Add(byAirTap);
 
-            var panGesture1 = new TapGestureRecognizer();
-            panGesture1.Tapped += (s, e) =>
+            var byRailTap = new TapGestureRecognizer();
+            byRailTap.Tapped += (s, e) =>
             {
                 handleAccordion(2);
             };
-            stackLayoutByRail.GestureRecognizers.Add(panGesture1);
+            stackLayoutByRail.GestureRecognizers.Add(byRailTap);
 
-            var panGesture2 = new TapGestureRecognizer();
-            panGesture2.Tapped += (s, e) =>
+            var byCoachTap = new TapGestureRecognizer();
+            byCoachTap.Tapped += (s, e) =>
             {
                 handleAccordion(3);
             };
-            stackLayoutByCoach.GestureRecognizers.Add(panGesture2);
+            stackLayoutByCoach.GestureRecognizers.Add(byCoachTap);
 
-            var panGesture3 = new TapGestureRecognizer();
-            panGesture3.Tapped += (s, e) =>
+            var byRoadTap = new TapGestureRecognizer();
+            byRoadTap.Tapped += (s, e) =>
             {
                 handleAccordion(4);
             };
-            stackLayoutByRoad.GestureRecognizers.Add(panGesture3);
+            stackLayoutByRoad.GestureRecognizers.Add(byRoadTap);
 
-            var panGesture4 = new TapGestureRecognizer();
-            panGesture4.Tapped += (s, e) =>
+            var carParkingTap = new TapGestureRecognizer();
+            carParkingTap.Tapped += (s, e) =>
             {
                 handleAccordion(5);
             };
-            stackLayoutCarParking.GestureRecognizers.Add(panGesture4);
+            stackLayoutCarParking.GestureRecognizers.Add(carParkingTap);
 
             // The link is only opened when a connection is present. Otherwise the shared error
             // panel shows the offline message. The panel is hidden first so that an earlier error
             // is cleared.
-            var tapRecognizer = new TapGestureRecognizer();
-            tapRecognizer.Tapped += (s, e) =>
+            var emailTap = new TapGestureRecognizer();
+            emailTap.Tapped += (s, e) =>
             {
                 stackLayoutError.IsVisible = false;
                 if (CrossConnectivity.Current.IsConnected)
@@ -73,10 +73,10 @@ namespace MultiEventsApp
                     lblError.Text = Constants.ALERT_MESSAGE_INTERNET_NOT_CONNECTED;
                 }
             };
-            hyperlinkEmail.GestureRecognizers.Add(tapRecognizer);
+            hyperlinkEmail.GestureRecognizers.Add(emailTap);
 
-            var tapRecognizer1 = new TapGestureRecognizer();
-            tapRecognizer1.Tapped += (s, e) =>
+            var nationalExpressTap = new TapGestureRecognizer();
+            nationalExpressTap.Tapped += (s, e) =>
             {
                 stackLayoutError.IsVisible = false;
                 if (CrossConnectivity.Current.IsConnected)
@@ -88,10 +88,10 @@ namespace MultiEventsApp
                     lblError.Text = Constants.ALERT_MESSAGE_INTERNET_NOT_CONNECTED;
                 }
             };
-            hyperlinkNationalExpress.GestureRecognizers.Add(tapRecognizer1);
+            hyperlinkNationalExpress.GestureRecognizers.Add(nationalExpressTap);
 
-            var tapRecognizer2 = new TapGestureRecognizer();
-            tapRecognizer2.Tapped += (s, e) =>
+            var nationalRailTap = new TapGestureRecognizer();
+            nationalRailTap.Tapped += (s, e) =>
             {
                 stackLayoutError.IsVisible = false;
                 if (CrossConnectivity.Current.IsConnected)
@@ -103,7 +103,7 @@ namespace MultiEventsApp
                     lblError.Text = Constants.ALERT_MESSAGE_INTERNET_NOT_CONNECTED;
                 }
             };
-            hyperlinkNationalRail.GestureRecognizers.Add(tapRecognizer2);
+            hyperlinkNationalRail.GestureRecognizers.Add(nationalRailTap);
 
             btnNext.Clicked += OnSaveAboutMeClicked;
 
@@ -218,7 +218,7 @@ namespace MultiEventsApp
             // of the branches and does nothing.
             if (action != null)
             {
-                if (action.ToString() == "Take Photo")
+                if (action == "Take Photo")
                 {
                     if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported)
                     {
@@ -251,7 +251,7 @@ namespace MultiEventsApp
                         return file.GetStream();
                     });
                 }
-                else if (action.ToString() == "Choose from Album")
+                else if (action == "Choose from Album")
                 {
                     var file = await CrossMedia.Current.PickPhotoAsync(new Plugin.Media.Abstractions.PickMediaOptions
                     {
@@ -272,7 +272,7 @@ namespace MultiEventsApp
                         return file.GetStream();
                     });
                 }
-                else if (action.ToString() == "Remove")
+                else if (action == "Remove")
                 {
                     Image imgPlaceholderImage = new Image();
 
@@ -313,11 +313,11 @@ namespace MultiEventsApp
             byte[] ImageData;
 
             // The whole image is copied into memory because the upload takes a byte array.
-            using (System.IO.MemoryStream memTestStream = new System.IO.MemoryStream())
+            using (System.IO.MemoryStream memoryStream = new System.IO.MemoryStream())
             {
                 using (var stream = file.GetStream())
-                    stream.CopyTo(memTestStream);
-                ImageData = memTestStream.ToArray();
+                    stream.CopyTo(memoryStream);
+                ImageData = memoryStream.ToArray();
             }
 
 
@@ -460,15 +460,15 @@ namespace MultiEventsApp
             txtfql2.InputTransparent = false;
             txtfql3.InputTransparent = false;
 
-            // Despite its name, this flag becomes true as soon as any one quality has text. A
-            // single filled quality therefore locks all three editors, which enforces save-once.
-            var allValuesFilled = false;
+            // The flag becomes true as soon as any one quality has text. A single filled quality
+            // therefore locks all three editors, which enforces save-once.
+            var anyQualityFilled = false;
             if (txtfql1.Text.Length > 0 || txtfql2.Text.Length > 0 || txtfql3.Text.Length > 0)
             {
-                allValuesFilled = true;
+                anyQualityFilled = true;
             }
 
-            if (allValuesFilled)
+            if (anyQualityFilled)
             {
                 txtfql1.InputTransparent = true;
                 txtfql2.InputTransparent = true;
@@ -509,7 +509,7 @@ namespace MultiEventsApp
             DateTime conferenceEndDate;
             conferenceStartDate = conferenceDetails.StartDateTime;
             conferenceEndDate = conferenceDetails.EndDateTime;
-            var formattedString = new FormattedString();
+            var fsDaysToGo = new FormattedString();
             // TotalDays is truncated toward zero. For example, 1.9 days gives 1, and 0.5 days, or
             // any time after the start, gives 0 or less, which hides the countdown bar.
             var nrDays = DaysBetween(DateTime.Now, conferenceStartDate).ToString();
@@ -519,7 +519,7 @@ namespace MultiEventsApp
             {
                 topStacklayout.IsVisible = false;
             }
-            formattedString.Spans.Add(new Span
+            fsDaysToGo.Spans.Add(new Span
             {
                 Text = nrDays + " ",
                 ForegroundColor = Color.FromHex("#ffffff"),
@@ -529,7 +529,7 @@ namespace MultiEventsApp
                    WinPhone: @"\Assets\Fonts\Kingfisher-Bold.otf#Kingfisher"),
                 FontSize = Device.OnPlatform(21, 21, 25)
             });
-            formattedString.Spans.Add(new Span
+            fsDaysToGo.Spans.Add(new Span
             {
                 Text = "DAY(S) TO GO",
                 ForegroundColor = Color.FromHex("#ffffff"),
@@ -540,13 +540,13 @@ namespace MultiEventsApp
                 FontSize = Device.OnPlatform(19, 19, 23)
             });
 
-            lblTopTitle.FormattedText = formattedString;
+            lblTopTitle.FormattedText = fsDaysToGo;
             lblTopTitle.VerticalTextAlignment = TextAlignment.Center;
 
-            var formattedString1 = new FormattedString();
+            var fsEventDetails = new FormattedString();
 
 
-            formattedString1.Spans.Add(new Span
+            fsEventDetails.Spans.Add(new Span
             {
                 Text = conferenceDetails.EventName,
                 ForegroundColor = Color.FromHex("#3C3C3C"),
@@ -556,7 +556,7 @@ namespace MultiEventsApp
                               WinPhone: @"\Assets\Fonts\arial-bold.ttf#arial"),
                 FontSize = Device.OnPlatform(18, 18, 21)
             });
-            formattedString1.Spans.Add(new Span
+            fsEventDetails.Spans.Add(new Span
             {
                 Text = System.Environment.NewLine,
                 ForegroundColor = Color.FromHex("#3C3C3C"),
@@ -566,7 +566,7 @@ namespace MultiEventsApp
                               WinPhone: @"\Assets\Fonts\arial-bold.ttf#arial"),
                 FontSize = Device.OnPlatform(18, 18, 21)
             });
-            formattedString1.Spans.Add(new Span
+            fsEventDetails.Spans.Add(new Span
             {
                 Text = "Registration open from 10:30 – 12:00 midday on Wednesday 1 February",
                 ForegroundColor = Color.FromHex("#3c3c3c"),
@@ -576,7 +576,7 @@ namespace MultiEventsApp
                               WinPhone: @"\Assets\Fonts\arial.ttf#arial"),
                 FontSize = Device.OnPlatform(13, 13, 17)
             });
-            formattedString1.Spans.Add(new Span
+            fsEventDetails.Spans.Add(new Span
             {
                 Text = System.Environment.NewLine,
                 ForegroundColor = Color.FromHex("#3C3C3C"),
@@ -586,7 +586,7 @@ namespace MultiEventsApp
                               WinPhone: @"\Assets\Fonts\arial-bold.ttf#arial"),
                 FontSize = Device.OnPlatform(18, 18, 21)
             });
-            formattedString1.Spans.Add(new Span
+            fsEventDetails.Spans.Add(new Span
             {
                 Text = "Event closes 16:00 on Thursday 2 February",
                 ForegroundColor = Color.FromHex("#3c3c3c"),
@@ -596,12 +596,12 @@ namespace MultiEventsApp
                               WinPhone: @"\Assets\Fonts\arial.ttf#arial"),
                 FontSize = Device.OnPlatform(13, 13, 17)
             });
-            lblTitle.FormattedText = formattedString1;
+            lblTitle.FormattedText = fsEventDetails;
 
-            var formattedString2 = new FormattedString();
+            var fsVenueDetails = new FormattedString();
 
 
-            formattedString2.Spans.Add(new Span
+            fsVenueDetails.Spans.Add(new Span
             {
                 Text = venueDetails.VenueName,
                 ForegroundColor = Color.FromHex("#3C3C3C"),
@@ -611,7 +611,7 @@ namespace MultiEventsApp
                               WinPhone: @"\Assets\Fonts\arial.ttf#arial"),
                 FontSize = Device.OnPlatform(13, 13, 17)
             });
-            formattedString2.Spans.Add(new Span
+            fsVenueDetails.Spans.Add(new Span
             {
                 Text = System.Environment.NewLine,
                 ForegroundColor = Color.FromHex("#3C3C3C"),
@@ -621,7 +621,7 @@ namespace MultiEventsApp
                               WinPhone: @"\Assets\Fonts\arial.ttf#arial"),
                 FontSize = Device.OnPlatform(13, 13, 17)
             });
-            formattedString2.Spans.Add(new Span
+            fsVenueDetails.Spans.Add(new Span
             {
                 Text = venueDetails.Address,
                 ForegroundColor = Color.FromHex("#3c3c3c"),
@@ -631,7 +631,7 @@ namespace MultiEventsApp
                               WinPhone: @"\Assets\Fonts\arial.ttf#arial"),
                 FontSize = Device.OnPlatform(13, 13, 17)
             });
-            formattedString2.Spans.Add(new Span
+            fsVenueDetails.Spans.Add(new Span
             {
                 Text = System.Environment.NewLine,
                 ForegroundColor = Color.FromHex("#3C3C3C"),
@@ -642,7 +642,7 @@ namespace MultiEventsApp
                 FontSize = Device.OnPlatform(13, 13, 17)
             });
 
-            lblSubTitle.FormattedText = formattedString2;
+            lblSubTitle.FormattedText = fsVenueDetails;
 
             stackLayoutByAirContent.IsVisible = false;
             stackLayoutByRailContent.IsVisible = false;
@@ -731,7 +731,7 @@ namespace MultiEventsApp
 
                 // The result is not checked. updateViews locks the leadership editors whenever any
                 // of the three values held locally is non-empty, whatever the server replied.
-                var apiResult = await App.ParseApiManagerObject.UpdateUserProfile(Common.newUser);
+                await App.ParseApiManagerObject.UpdateUserProfile(Common.newUser);
 
                 updateViews();
             }
