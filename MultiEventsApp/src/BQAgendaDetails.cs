@@ -219,14 +219,12 @@ namespace MultiEventsApp
                 for (var i = 0; i < documentList.documentList.Count; i++)
                 {
 
-                StackLayout stkLayout = new StackLayout()
+                StackLayout documentListLayout = new StackLayout()
                 {
                 Orientation = StackOrientation.Vertical,
                        Spacing = 3
                        };
-                        stkLayout.Padding = new Thickness(20, 0, 0, 0);
-
-                        StackLayout documentListLayout = stkLayout;
+                        documentListLayout.Padding = new Thickness(20, 0, 0, 0);
 
                         Label documnetName = new Label()
                 {
@@ -327,9 +325,9 @@ namespace MultiEventsApp
         {
             /* Speaker On Tap */
 
-            foreach (BQSpeaker s1 in speaker.Where(t => t.speakerId.Equals(((Label)sender).ClassId)))
+            foreach (BQSpeaker selectedSpeaker in speaker.Where(t => t.speakerId.Equals(((Label)sender).ClassId)))
             {
-                Navigation.PushAsync(new BQSpeakerDetails(s1));
+                Navigation.PushAsync(new BQSpeakerDetails(selectedSpeaker));
             };
         }
     }

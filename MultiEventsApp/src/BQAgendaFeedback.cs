@@ -31,57 +31,57 @@ namespace MultiEventsApp
         /// </summary>
         public void OnTapGestureRecognizerTapped(object sender, EventArgs e)
         {
-            string value = "star_filled.png";
-            string value_1 = "star_outline.png";
+            string filledStarImage = "star_filled.png";
+            string outlineStarImage = "star_outline.png";
             Image img = (Image)sender;
             btnIndex = Convert.ToInt32(img.ClassId);
             if (Convert.ToInt32(ratingButton1.ClassId) <= btnIndex)
             {
-                ratingButton1.Source = value;
+                ratingButton1.Source = filledStarImage;
             }
             else
             {
-                ratingButton1.Source = value_1;
+                ratingButton1.Source = outlineStarImage;
             }
 
 
             if (Convert.ToInt32(ratingButton2.ClassId) <= btnIndex)
             {
-                ratingButton2.Source = value;
+                ratingButton2.Source = filledStarImage;
             }
             else
             {
-                ratingButton2.Source = value_1;
+                ratingButton2.Source = outlineStarImage;
             }
 
 
             if (Convert.ToInt32(ratingButton3.ClassId) <= btnIndex)
             {
-                ratingButton3.Source = value;
+                ratingButton3.Source = filledStarImage;
             }
             else
             {
-                ratingButton3.Source = value_1;
+                ratingButton3.Source = outlineStarImage;
             }
 
 
             if (Convert.ToInt32(ratingButton4.ClassId) <= btnIndex)
             {
-                ratingButton4.Source = value;
+                ratingButton4.Source = filledStarImage;
             }
             else
             {
-                ratingButton4.Source = value_1;
+                ratingButton4.Source = outlineStarImage;
             }
 
 
             if (Convert.ToInt32(ratingButton5.ClassId) <= btnIndex)
             {
-                ratingButton5.Source = value;
+                ratingButton5.Source = filledStarImage;
             }
             else
             {
-                ratingButton5.Source = value_1;
+                ratingButton5.Source = outlineStarImage;
             }
         }
 

@@ -83,11 +83,11 @@ namespace MultiEventsApp
                         // separators; these are skipped.
                         if (speakerIDArray[j] != "")
                         {
-                            var specific = speakerList.Where(x => x.speakerId.ToString()==speakerIDArray[j]).ToList();
-                            for(int k = 0; k<specific.Count;k++)
+                            var matchingSpeakers = speakerList.Where(x => x.speakerId==speakerIDArray[j]).ToList();
+                            for(int k = 0; k<matchingSpeakers.Count;k++)
                             {
-                                speakers = speakers + specific[k].Name + ", ";
-                                agendaList[i].speakerList.Add(specific[k]);
+                                speakers = speakers + matchingSpeakers[k].Name + ", ";
+                                agendaList[i].speakerList.Add(matchingSpeakers[k]);
                             }
                             
                         }
@@ -152,7 +152,7 @@ namespace MultiEventsApp
 
             // Entries mix day prefixes and room names; the pick is then matched against both
             // lists.
-            var action = await DisplayActionSheet("FILTER AGENDA BY: ", "Cancel", null, filterList.Select(i => i.ToString()).ToArray());
+            var action = await DisplayActionSheet("FILTER AGENDA BY: ", "Cancel", null, filterList.ToArray());
 
             if (action == null || filterRoomList == null || filterDayList == null)
                 return;
@@ -176,9 +176,9 @@ namespace MultiEventsApp
         {
 
             // Deselecting fires this event with a null item as well.
-            var speakerDetail = (BQAgenda)e.SelectedItem;
+            var selectedAgenda = (BQAgenda)e.SelectedItem;
 
-            Navigation.PushAsync(new BQAgendaDetails(speakerDetail));
+            Navigation.PushAsync(new BQAgendaDetails(selectedAgenda));
         }
 
         public void MenuClicked(Object sender, EventArgs e)

@@ -70,7 +70,7 @@ namespace MultiEventsApp
 						{
 
 							if(speakerIDArray[j] != ""){
-								var speakers_list = speakerList.Where(x => x.speakerId.ToString() == speakerIDArray[j]).ToList();
+								var speakers_list = speakerList.Where(x => x.speakerId == speakerIDArray[j]).ToList();
 								for(int m=0 ; m<speakers_list.Count ; m++){
 									speakerNames = speakerNames + speakers_list[m].Name+", ";
 									agendaList[i].speakerList.Add(speakers_list[m]);
@@ -107,8 +107,8 @@ namespace MultiEventsApp
 		}
 		 async void OnCellClicked(object sender, EventArgs e)
 		{
-			String feedbackId = ((Button)sender).ClassId;
-			await Navigation.PushAsync(new BQAgendaFeedback(feedbackId, "agendaListing"));
+			String agendaId = ((Button)sender).ClassId;
+			await Navigation.PushAsync(new BQAgendaFeedback(agendaId, "agendaListing"));
 		}
 		List<BQAgenda> agendaList;
 		List<BQSpeaker> speakerList;
@@ -145,16 +145,16 @@ namespace MultiEventsApp
 			if (fitlerValue != null) {
 				
 				if (fitlerValue.Equals ("Days")) {
-					string[] the_array = filterList.Select (i => i.ToString()).ToArray();
+					string[] dayOptions = filterList.ToArray();
 
-					if(the_array.Length > 0){
-						filterAgendaList (the_array, false);
+					if(dayOptions.Length > 0){
+						filterAgendaList (dayOptions, false);
 					}
 				}else if (fitlerValue.Equals ("Locations")) {
-					string[] the_array = filterRoomList.Select (i => i.ToString()).ToArray();
+					string[] roomOptions = filterRoomList.ToArray();
 
-					if(the_array.Length >0){
-						filterAgendaList (the_array, true);
+					if(roomOptions.Length >0){
+						filterAgendaList (roomOptions, true);
 					}
 				}else if (fitlerValue.Equals ("Clear Filter")) {
 					agendaListView.BeginRefresh();
@@ -167,7 +167,7 @@ namespace MultiEventsApp
 			}
 		}
 
-		async void filterAgendaList(string[] the_array, bool fromLocation){
+		async void filterAgendaList(string[] options, bool fromLocation){
 			var action = "";
 			if (fromLocation)
 			{
@@ -175,7 +175,7 @@ namespace MultiEventsApp
 			} else {
 				action = "SELECT DAY:";
 			}
-			action =	await DisplayActionSheet (action, "Cancel", null, the_array);
+			action =	await DisplayActionSheet (action, "Cancel", null, options);
 			// The sheet returns null when cancelled.
 			if(action != null){
 			// Rooms are checked first, so a label matching both a room and a day filters by room.

@@ -233,7 +233,7 @@ namespace MultiEventsApp
 
 					foreach (var val in Q1Ansarray)
 					{
-						pickerDD1.Items.Add((val ?? "").ToString());
+						pickerDD1.Items.Add(val ?? "");
 					}
 					// Stays 0 ("None") unless a stored answer matches this question. If the stored
 					// text matches no option, it also stays 0, but the picker is still locked.
@@ -279,7 +279,7 @@ namespace MultiEventsApp
 
 						foreach (var val in Q2Ansarray)
 						{
-							pickerDD2.Items.Add((val ?? "").ToString());
+							pickerDD2.Items.Add(val ?? "");
 						}
 						int index = 0;
 						for (int k = 0; k < userAns.Count; k++)
@@ -315,7 +315,7 @@ namespace MultiEventsApp
 
 						foreach (var val in Q3Ansarray)
 						{
-							pickerDD3.Items.Add((val ?? "").ToString());
+							pickerDD3.Items.Add(val ?? "");
 						}
 						int index = 0;
 						for (int k = 0; k < userAns.Count; k++)
@@ -353,7 +353,7 @@ namespace MultiEventsApp
 
 						foreach (var val in Q4Ansarray)
 						{
-							pickerDD4.Items.Add((val ?? "").ToString());
+							pickerDD4.Items.Add(val ?? "");
 						}
 						int index = 0;
 						for (int k = 0; k < userAns.Count; k++)
@@ -391,7 +391,7 @@ namespace MultiEventsApp
 
 						foreach (var val in Q5Ansarray)
 						{
-							pickerDD5.Items.Add((val ?? "").ToString());
+							pickerDD5.Items.Add(val ?? "");
 						}
 						int index = 0;
 						for (int k = 0; k < userAns.Count; k++)

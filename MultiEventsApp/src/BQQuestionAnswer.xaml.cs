@@ -95,7 +95,7 @@ namespace MultiEventsApp
                         }
                         if (myQAQuestionID.Equals(qNaID))
                         {
-                            var like = Convert.ToInt32(qnaList[j].likeCount);
+                            var like = qnaList[j].likeCount;
                             // Each like record adds its own value (0 or 1) to the count loaded
                             // from the server. For example, a count of 3 with two records for this
                             // question, one "1" and one "0", becomes 4.
@@ -214,17 +214,17 @@ namespace MultiEventsApp
         {
             Button likeButton = (Button)sender;
             // ClassId must hold a decimal index into qnaList, or Convert.ToInt32 throws.
-            int classIdInt = Convert.ToInt32(((Xamarin.Forms.Element)likeButton).ClassId);
+            int classIdInt = Convert.ToInt32(likeButton.ClassId);
 
                 var QuestionID = qnaList[classIdInt].question_id;
 
-                var intLikeCount = Convert.ToInt32(qnaList[classIdInt].likeCount);
-                var isLiked = likeButton.Text;
+                var intLikeCount = qnaList[classIdInt].likeCount;
+                var likeButtonText = likeButton.Text;
                 var Like = 1;
                 // The button text sets the direction. "LIKE" sends 1 and raises the count by one;
                 // anything else sends 0 and lowers it by one. The local row changes before the
                 // server answers and changes back if it fails.
-                if (isLiked.Equals("LIKE"))
+                if (likeButtonText.Equals("LIKE"))
                 {
                     Like = 1;
                     qnaList[classIdInt].userLike = "UNLIKE";
@@ -265,7 +265,7 @@ namespace MultiEventsApp
             else
             {
                 // The row goes back to what the server still holds.
-                qnaList[classIdInt].userLike = isLiked;
+                qnaList[classIdInt].userLike = likeButtonText;
                 qnaList[classIdInt].likeCount = intLikeCount;
                 await DisplayAlert("Error", "Please try again.", "Ok.");
             }

@@ -82,8 +82,7 @@ namespace MultiEventsApp
                 this.activityIndicaor.IsVisible = true;
                 this.stackLayoutFilter.IsVisible = false;
             }
-            ObservableCollection<BQSocialFeed> f =  await App.ParseApiManagerObject.getSocialFeed(Constants.Parse_ConferenceID);
-            feeds = f;
+            feeds = await App.ParseApiManagerObject.getSocialFeed(Constants.Parse_ConferenceID);
 
             // The current tab decides the order. Any value other than "Popular" falls back to
             // newest first.
@@ -101,7 +100,7 @@ namespace MultiEventsApp
 
             // Returning false from the timer callback stops this timer after its first tick. The
             // next reload is scheduled by the getFeeds call inside it.
-            Device.StartTimer(TimeSpan.FromMinutes(30), (Func<bool>)(() =>
+            Device.StartTimer(TimeSpan.FromMinutes(30), () =>
             {
                 if (load == loadCount)
                 {
@@ -109,7 +108,7 @@ namespace MultiEventsApp
                     getFeeds();
                 }
                 return false;
-            }));
+            });
         }
 
         /// <summary>

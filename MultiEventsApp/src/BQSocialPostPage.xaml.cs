@@ -17,13 +17,13 @@ namespace MultiEventsApp
         public BQSocialPostPage()
         {
             InitializeComponent();
-            var tapGestureRecognizerToAlbum = new TapGestureRecognizer();
-            tapGestureRecognizerToAlbum.Tapped += (sender, e) => {
+            var backTapGestureRecognizer = new TapGestureRecognizer();
+            backTapGestureRecognizer.Tapped += (sender, e) => {
                
                this.Navigation.PopAsync();
 
             };
-            stackLayoutActionBar.GestureRecognizers.Add(tapGestureRecognizerToAlbum);
+            stackLayoutActionBar.GestureRecognizers.Add(backTapGestureRecognizer);
             txtView.TextChanged += txtView_OnTextChanged;
             btnUploadPhoto.Clicked += OnUploadPhotoClicked;
             btn.Clicked += OnPostClicked;
