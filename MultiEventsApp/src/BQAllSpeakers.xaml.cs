@@ -26,8 +26,8 @@ namespace MultiEventsApp
                 stackLayoutError.IsVisible = true;
                 lblError.Text = Constants.ALERT_MESSAGE_INTERNET_NOT_CONNECTED;
             }
-            TapGestureRecognizer tapReviewResults = new TapGestureRecognizer();
-            tapReviewResults.Tapped += (s, e) =>
+            TapGestureRecognizer tapSortAToZ = new TapGestureRecognizer();
+            tapSortAToZ.Tapped += (s, e) =>
             {
                 aspeakerListView.BeginRefresh();
                 // The active sort tab gets a 4-high orange underline and the other a 1-high grey
@@ -41,9 +41,9 @@ namespace MultiEventsApp
                
                 
             };
-            stackLayoutSortAToZ.GestureRecognizers.Add(tapReviewResults);
-            TapGestureRecognizer tapReviewResults_Time = new TapGestureRecognizer();
-            tapReviewResults_Time.Tapped += (s, e) =>
+            stackLayoutSortAToZ.GestureRecognizers.Add(tapSortAToZ);
+            TapGestureRecognizer tapSortTime = new TapGestureRecognizer();
+            tapSortTime.Tapped += (s, e) =>
             {
                 aspeakerListView.BeginRefresh();
                 stackLayoutSortAToZBottom.HeightRequest = 1;
@@ -55,7 +55,7 @@ namespace MultiEventsApp
                 aspeakerListView.ItemsSource = speakerList.OrderBy(x => x.speaker_time).ToList();
                 aspeakerListView.EndRefresh();
             };
-            stackLayoutSortTime.GestureRecognizers.Add(tapReviewResults_Time);
+            stackLayoutSortTime.GestureRecognizers.Add(tapSortTime);
             
         }
         private void SearchTextChanged(object sender, TextChangedEventArgs e)
@@ -87,10 +87,10 @@ namespace MultiEventsApp
 			{
                 // The '&'-separated ids are compared whole, so id "1" does not match a session
                 // listing "12". The earliest session by startDate gives the displayed startTime.
-                var tempList = agendaList.Where(agenda => agenda.speakersid.Split('&').Contains(speakerList[i].speakerId)).OrderBy(x => x.startDate).ToList();
-                if (tempList.Count() > 0)
+                var speakerSessions = agendaList.Where(agenda => agenda.speakersid.Split('&').Contains(speakerList[i].speakerId)).OrderBy(x => x.startDate).ToList();
+                if (speakerSessions.Count() > 0)
                 {
-                    speakerList[i].speaker_time = tempList[0].startTime;
+                    speakerList[i].speaker_time = speakerSessions[0].startTime;
                 }
                 else
                 {

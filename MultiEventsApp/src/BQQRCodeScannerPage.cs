@@ -94,8 +94,8 @@ namespace MultiEventsApp
                             url.applicationId = Constants.Parse_ApplicationId;
                             url.scanUrl = data;
 
-                            // The entry is added to the list whatever the server returns in res.
-                            string res = await App.ParseApiManagerObject.sendQRScannerUrlAsync(url);
+                            // The entry is added to the list whatever the server returns.
+                            await App.ParseApiManagerObject.sendQRScannerUrlAsync(url);
 
                             if (urllist == null)
                             {

@@ -81,16 +81,16 @@ namespace MultiEventsApp
         }
 
         /// <summary>
-        /// Treats lcldt as UTC and shifts it by the local base offset plus one hour while daylight
-        /// saving is active now, not at lcldt.
+        /// Treats utcTime as UTC and shifts it by the local base offset plus one hour while daylight
+        /// saving is active now, not at utcTime.
         /// </summary>
-        public string TimeAgo(DateTime lcldt)
+        public string TimeAgo(DateTime utcTime)
         {
-            var cstOffset = TimeZoneInfo.Local;
-            DateTime localTimeOffset = lcldt.Add((cstOffset.BaseUtcOffset.Add(TimeSpan.FromHours(
-                cstOffset.IsDaylightSavingTime(DateTime.Now) ? 1 : 0))));
+            var localZone = TimeZoneInfo.Local;
+            DateTime localTime = utcTime.Add((localZone.BaseUtcOffset.Add(TimeSpan.FromHours(
+                localZone.IsDaylightSavingTime(DateTime.Now) ? 1 : 0))));
 
-            TimeSpan ts = DateTime.Now - localTimeOffset;
+            TimeSpan ts = DateTime.Now - localTime;
 
             // Buckets round up: 400 days gives 2 years, 45 days gives 2 months; days, hours,
             // minutes and seconds truncate.

@@ -32,12 +32,12 @@ namespace MultiEventsApp
                 stackLayoutError.IsVisible = true;
                 lblError.Text = Constants.ALERT_MESSAGE_INTERNET_NOT_CONNECTED;
             }
-            TapGestureRecognizer tapReviewHistory = new TapGestureRecognizer();
-            tapReviewHistory.Tapped += (sender, e) =>
+            TapGestureRecognizer tapBack = new TapGestureRecognizer();
+            tapBack.Tapped += (sender, e) =>
             {
                 Navigation.PopAsync();
             };
-            stackLayoutActionBar.GestureRecognizers.Add(tapReviewHistory);
+            stackLayoutActionBar.GestureRecognizers.Add(tapBack);
 
         }
         public async void getAgendaList(string conferenceId)
@@ -50,31 +50,31 @@ namespace MultiEventsApp
             {
                 // speakersid holds ids joined by '&'. Empty pieces from leading, trailing or
                 // doubled separators are skipped, so "&12&&7&" yields ids 12 and 7.
-                var temp = agendaList[j].speakersid.Split('&');
+                var speakerIds = agendaList[j].speakersid.Split('&');
 
-                var temp_Name = "";
+                var speakerNames = "";
 
-                for (int k = 0; k < temp.Length; k++)
+                for (int k = 0; k < speakerIds.Length; k++)
                 {
-                    if (!string.Equals(temp[k], ""))
+                    if (!string.Equals(speakerIds[k], ""))
                     {
 
-                        var tempSubList = speakerList.Where(x => x.speakerId.ToString() == temp[k]).ToList();
-                        for (int l = 0; l < tempSubList.Count; l++)
+                        var matchingSpeakers = speakerList.Where(x => x.speakerId == speakerIds[k]).ToList();
+                        for (int l = 0; l < matchingSpeakers.Count; l++)
                         {
                             // Every match adds a ", " after the name; the trailing pair is cut
                             // below. Sessions with no matching speaker keep their existing
                             // speaker_names.
-                            temp_Name = temp_Name + tempSubList[l].Name + ", ";
-                            agendaList[j].speakerList.Add(tempSubList[l]);
+                            speakerNames = speakerNames + matchingSpeakers[l].Name + ", ";
+                            agendaList[j].speakerList.Add(matchingSpeakers[l]);
                         }
                     }
                 }
 
-                if (!string.Equals(temp_Name, ""))
+                if (!string.Equals(speakerNames, ""))
                 {
                     // Drops the final ", ", so "Ann, Bob, " becomes "Ann, Bob".
-                    agendaList[j].speaker_names = temp_Name.Substring(0, temp_Name.Length - 2);
+                    agendaList[j].speaker_names = speakerNames.Substring(0, speakerNames.Length - 2);
                 }
 
 

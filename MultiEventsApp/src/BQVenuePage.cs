@@ -40,11 +40,11 @@ namespace MultiEventsApp
 
                 // Each comma-separated part of RoomName goes on its own line; "A,B" becomes
                 // "\nA\nB", so the result always starts with a line break.
-                string[] VenueNames = (venue.RoomName ?? "").Split(delimiter);
+                string[] roomNames = (venue.RoomName ?? "").Split(delimiter);
 
-                string strVenueName = "";
-                foreach (string strtemp in VenueNames) {
-                    strVenueName = strVenueName + "\n" + strtemp;
+                string roomLines = "";
+                foreach (string roomName in roomNames) {
+                    roomLines = roomLines + "\n" + roomName;
                 }
                 
                 // Bold size-16 spans carry the name and separators, regular size-14 spans the room
@@ -52,45 +52,45 @@ namespace MultiEventsApp
                 MyVenueInfo.Spans.Add(new Span { Text = Environment.NewLine, ForegroundColor = Color.FromHex("#3C3C3C"), FontFamily = Device.OnPlatform<string>(iOS: "Arial-BoldMT", Android: "arial-bold.ttf#arial-bold", WinPhone: "\\Assets\\Fonts\\arial-bold.ttf#arial"), FontSize = Device.OnPlatform<int>(iOS: 16, Android: 16, WinPhone: 19) });
                 MyVenueInfo.Spans.Add(new Span { Text = venue.VenueName, ForegroundColor = Color.FromHex("#3C3C3C"), FontFamily = Device.OnPlatform<string>(iOS: "Arial-BoldMT", Android: "arial-bold.ttf#arial-bold", WinPhone: "\\Assets\\Fonts\\arial-bold.ttf#arial"), FontSize = Device.OnPlatform<int>(iOS: 16, Android: 16, WinPhone: 19) });
                 MyVenueInfo.Spans.Add(new Span { Text = Environment.NewLine, ForegroundColor = Color.FromHex("#3C3C3C"), FontFamily = Device.OnPlatform<string>(iOS: "Arial-BoldMT", Android: "arial-bold.ttf#arial-bold", WinPhone: "\\Assets\\Fonts\\arial-bold.ttf#arial"), FontSize = Device.OnPlatform<int>(iOS: 16, Android: 16, WinPhone: 19) });
-                MyVenueInfo.Spans.Add(new Span { Text = strVenueName, ForegroundColor = Color.FromHex("#3C3C3C"), FontFamily = Device.OnPlatform<string>(iOS: "ArialMT", Android: "arial.ttf#arial", WinPhone: "\\Assets\\Fonts\\arial.ttf#arial"), FontSize = Device.OnPlatform<int>(iOS: 14, Android: 14, WinPhone: 18) });
+                MyVenueInfo.Spans.Add(new Span { Text = roomLines, ForegroundColor = Color.FromHex("#3C3C3C"), FontFamily = Device.OnPlatform<string>(iOS: "ArialMT", Android: "arial.ttf#arial", WinPhone: "\\Assets\\Fonts\\arial.ttf#arial"), FontSize = Device.OnPlatform<int>(iOS: 14, Android: 14, WinPhone: 18) });
                 MyVenueInfo.Spans.Add(new Span { Text = Environment.NewLine, ForegroundColor = Color.FromHex("#3C3C3C"), FontFamily = Device.OnPlatform<string>(iOS: "Arial-BoldMT", Android: "arial-bold.ttf#arial-bold", WinPhone: "\\Assets\\Fonts\\arial-bold.ttf#arial"), FontSize = Device.OnPlatform<int>(iOS: 16, Android: 16, WinPhone: 19) });
 				MyVenueInfo.Spans.Add(new Span { Text = venue.Telephone, ForegroundColor = Color.FromHex("#3C3C3C"), FontFamily = Device.OnPlatform<string>(iOS: "ArialMT", Android: "arial.ttf#arial", WinPhone: "\\Assets\\Fonts\\arial.ttf#arial"), FontSize = Device.OnPlatform<int>(iOS: 14, Android: 14, WinPhone: 18) });
 
            		lblVenueDetails.FormattedText = MyVenueInfo;
                 try
                 {
-                	var pin = new Position(Convert.ToDouble(venue.Latitude, CultureInfo.InvariantCulture), Convert.ToDouble(venue.Longitude, CultureInfo.InvariantCulture));
+                	var venuePosition = new Position(Convert.ToDouble(venue.Latitude, CultureInfo.InvariantCulture), Convert.ToDouble(venue.Longitude, CultureInfo.InvariantCulture));
                 
-               		var pin1 = new Pin
+               		var venuePin = new Pin
                 	{
                     	Type = PinType.Place,
-                    	Position = pin,
+                    	Position = venuePosition,
                     	Label = venue.VenueName,
                     	Address = venue.RoomName
                 	};
-                	Map.Pins.Add(pin1);
+                	Map.Pins.Add(venuePin);
                 
                 	// A radius of 0.3 miles keeps the venue and its nearby streets in view.
-                	Map.MoveToRegion(MapSpan.FromCenterAndRadius(pin, Distance.FromMiles(0.3)));
+                	Map.MoveToRegion(MapSpan.FromCenterAndRadius(venuePosition, Distance.FromMiles(0.3)));
 	
                 	char[] delimetr = { '\n' };
                     // The line count of the rendered text shrinks the map by 2 units per line so
                     // the label, map and button fit together.
-                    string[] strRequired = lblVenueDetails.FormattedText.ToString().Split(delimetr);
+                    string[] detailLines = lblVenueDetails.FormattedText.ToString().Split(delimetr);
                     if (Device.OS == TargetPlatform.iOS) {
                         // Map height derives from page width: with width 360 and 6 lines, iOS
                         // gives 360-10-36-12 = 302; Android subtracts 55 more, other platforms use
                         // 160 in place of 36.
-                        int imageHeight = (Convert.ToInt32(Content.Width) - 10) - 36 - (strRequired.Length * 2);
-                        Map.HeightRequest = imageHeight;
+                        int mapHeight = (Convert.ToInt32(Content.Width) - 10) - 36 - (detailLines.Length * 2);
+                        Map.HeightRequest = mapHeight;
                         Map.WidthRequest = Content.Width;
                     } else if (Device.OS == TargetPlatform.Android) {
-                        int imageHeight = ((Convert.ToInt32(Content.Width) - 10) - 36 - 55) - (strRequired.Length * 2);
-                        Map.HeightRequest = imageHeight;
+                        int mapHeight = ((Convert.ToInt32(Content.Width) - 10) - 36 - 55) - (detailLines.Length * 2);
+                        Map.HeightRequest = mapHeight;
                         Map.WidthRequest = Content.Width;
                     } else {
-                        int imageHeight = (Convert.ToInt32(Content.Width) - 10) - 160 - (strRequired.Length * 2);
-                        Map.HeightRequest = imageHeight;
+                        int mapHeight = (Convert.ToInt32(Content.Width) - 10) - 160 - (detailLines.Length * 2);
+                        Map.HeightRequest = mapHeight;
                         Map.WidthRequest = Content.Width;
                     }
                 }

@@ -131,24 +131,24 @@ namespace MultiEventsApp
         /// gives "2 years". Any difference of up to 5 seconds, including a future time, gives "just
         /// now".
         /// </summary>
-        public static string TimeAgo(DateTime lcldt)
+        public static string TimeAgo(DateTime utcTime)
         {
             TimeZoneInfo timeZone = TimeZoneInfo.Local;
             TimeSpan currentOffset = timeZone.BaseUtcOffset;
-            DateTime newdate = lcldt.Add(currentOffset.Add(TimeSpan.FromHours(timeZone.IsDaylightSavingTime(DateTime.SpecifyKind(lcldt, DateTimeKind.Utc)) ? 1 : 0)));
+            DateTime newdate = utcTime.Add(currentOffset.Add(TimeSpan.FromHours(timeZone.IsDaylightSavingTime(DateTime.SpecifyKind(utcTime, DateTimeKind.Utc)) ? 1 : 0)));
 
             //Note that month considered 30, no matter what the actual number of day
             TimeSpan tsTimeDifference = DateTime.Now - newdate;
             if (tsTimeDifference.Days > 365)
             {
-                int iYear = (int)tsTimeDifference.Days / 365;
+                int iYear = tsTimeDifference.Days / 365;
                 if (tsTimeDifference.Days % 365 != 0)
                     iYear++;
                 return string.Format("{0} {1} ago", iYear, iYear == 1 ? "year" : "years");
             }
             if (tsTimeDifference.Days > 30)
             {
-                int iMonth = (int)tsTimeDifference.Days / 30;
+                int iMonth = tsTimeDifference.Days / 30;
                 if (tsTimeDifference.Days % 30 != 0)
                     iMonth++;
                 return string.Format("{0} {1} ago", iMonth, iMonth == 1 ? "month" : "months");
